@@ -4,7 +4,6 @@
  * PropertyChanged with the property name only when the value differs from the stored one. Bound
  * controls therefore refresh only on real changes and never receive redundant notifications.
  */
-using MimeTypes;
 using System;
 using System.ComponentModel;
 using System.Net.Http;

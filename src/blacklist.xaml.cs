@@ -21,7 +21,6 @@ using System;
 using System.Windows.Controls.Primitives;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
-using MimeTypes;
 using System.Net.Http.Headers;
 using System.Net.Http;
 using System.Web;

@@ -18,7 +18,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using static Sqlite;
+using static GetManySubmits.Sqlite;
 using Microsoft.Win32;
 using System.Linq;
 using System.Windows.Media;
