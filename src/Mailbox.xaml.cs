@@ -281,7 +281,7 @@ namespace GetManySubmits
 
         private void MenuItem_Click_2(object sender, RoutedEventArgs e)
         {
-
+            ListTo();
         }
 
         private void MenuItem_Click_3(object sender, RoutedEventArgs e)

@@ -1,7 +1,7 @@
 /*
  * Edits the application's stored settings in a modal window centred on the main window. The
  * constructor copies each value from the shared Sqlite.GlobalSettings dictionary into its text box
- * or Yes/No combo box, and RefreshProxyList fills the proxy choices from the stored proxy list.
+ * or combo box, and RefreshProxyList fills the proxy choices from the stored proxy list.
  * While the window is open, handlers change the input in place: hotkey boxes record key chords,
  * clear buttons empty fields, and numeric boxes accept only digits. Button_Click normalizes the
  * numbers and the colour and writes every value through Sqlite.SetSetting. When a browser-level
@@ -27,9 +27,11 @@ namespace GetManySubmits
     {
 
         /// <summary>
-        /// Must run after InitializeComponent so that the named controls exist. Each Yes/No combo
-        /// box is chosen through SelectedValue, which matches the stored string against each item's
-        /// Tag, so a stored value other than "0" or "1" leaves that box with no selection. Setting
+        /// Must run after InitializeComponent so that the named controls exist. Each combo box is
+        /// chosen through SelectedValue, which matches the stored string against each item's Tag;
+        /// the items offer every value the readers of that setting take (Yes/No boxes "0" and "1",
+        /// queue "host" or "urlreg", zoom a factor, submit_step a count), and a stored value no
+        /// item carries leaves that box with no selection, which OK cannot save. Setting
         /// help_hover and mail_check_type here raises their SelectionChanged handlers, and that
         /// sets the enabled state of the controls that depend on them when the window loads.
         /// </summary>

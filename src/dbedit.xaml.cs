@@ -38,8 +38,8 @@ namespace GetManySubmits
             InitializeComponent();
             // The filter combo gets an extra empty entry that the context-menu combo lacks; both
             // rely on SelectedIndex 0 being their first entry.
-            CategoryList.ItemsSource = Sqlite.GetCategors(includeHoser: true, includeEmpty: true);
-            CategoryListCMenu.ItemsSource = Sqlite.GetCategors(includeHoser: true);
+            CategoryList.ItemsSource = Sqlite.GetCategors(all: true, nocat: true);
+            CategoryListCMenu.ItemsSource = Sqlite.GetCategors(all: true);
             RegModeListCMenu.ItemsSource = Sqlite.GetSmartAll(true);
 
             this.Owner = Application.Current.MainWindow;
@@ -151,7 +151,7 @@ namespace GetManySubmits
                 // Setting the source to null first makes the ListView drop its old view, which
                 // also clears the current row selection.
                 ListAllDB.ItemsSource = null;
-                ListAllDB.ItemsSource = Sqlite.GetDBAll(indexcatalog: selectedKeyValue.Key, isTags: isfiltertags, tags: tagsfilter);
+                ListAllDB.ItemsSource = Sqlite.GetDBAll(catid: selectedKeyValue.Key, need_tag: isfiltertags, tags_list: tagsfilter);
 
 
             }
@@ -329,7 +329,7 @@ namespace GetManySubmits
                 Sqlite.GetUrls();
                 SearchSys(true);
                 needreload = true;
-                CategoryList.ItemsSource = Sqlite.GetCategors(includeHoser: true);
+                CategoryList.ItemsSource = Sqlite.GetCategors(all: true);
                 CategoryListCMenu.ItemsSource = Sqlite.GetCategors(false, true);
             }
         }

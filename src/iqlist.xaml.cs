@@ -31,6 +31,9 @@ namespace GetManySubmits
             // Bound before the first load. Its items are KeyValuePair<string, string>: Value is
             // shown and Key is passed to Sqlite.UpdateIdIQ.
             InputList.ItemsSource = Sqlite.Dlistzero;
+            // Starts on the header entry, so it is shown and picking it changes nothing; no row is
+            // selected yet, so the SelectionChanged this raises writes nothing.
+            InputList.SelectedIndex = 0;
             SearchSys(true);
             SearchBox.Focus();
         }

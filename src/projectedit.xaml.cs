@@ -122,6 +122,7 @@ namespace GetManySubmits
             this.stopwords.Text = Sqlite.ProjectSettings["stopwords"];
             this.UpdateTextListCol();
             this.DList.ItemsSource = Sqlite.Dlisteasy;
+            this.DList.SelectedIndex = 0;
             this.ListAllCat.ItemsSource = Sqlite.GetAllDesc("url");
             this.CategoryList.ItemsSource = Sqlite.GetCategors(true, true);
             this.ListLastUrlsCMenu.ItemsSource = Sqlite.GetCategors(true, true);
@@ -135,6 +136,9 @@ namespace GetManySubmits
             this.RegModeSkipCMenu.ItemsSource = smartlist;
             this.RegModeBadCMenu.ItemsSource = smartlist; 
             this.RegModeOtherCMenu.ItemsSource = smartlist;
+            // Each combo starts on its header entry (all categories, the mode list), so picking
+            // the header changes nothing; no site is selected yet, so the handlers write nothing.
+            foreach (ComboBox menu in new[] { ListLastUrlsCMenu, UrlsMenuOKCMenu, UrlsMenuSkipCMenu, UrlsMenuBadCMenu, UrlsMenuOtherCMenu, RegModeLastCMenu, RegModeOKCMenu, RegModeSkipCMenu, RegModeBadCMenu, RegModeOtherCMenu }) menu.SelectedIndex = 0;
             // A missing POP3 key gives empty text, while the SSL and mailbox-clearing combos fall
             // back to the item tagged 1.
             this.pop3_server.Text = Sqlite.ProjectSettings.TryGetValue("pop3_server", out string? val) ? val : "";
@@ -152,7 +156,7 @@ namespace GetManySubmits
             else
             {
                 Sqlite.ProjectSettings.Add("tags_global", "0");
-                this.tags_global.SelectedValue = 0;
+                this.tags_global.SelectedValue = "0";
             }
             this.report_global.SelectedValue = Sqlite.ProjectSettings["report"];
             // Removes project tags from the pool and binds both tag lists before the site lists
