@@ -121,6 +121,8 @@ namespace GetManySubmits
             worker.DoWork += new DoWorkEventHandler(Worker_DoWork);
             worker.ProgressChanged += new ProgressChangedEventHandler(Worker_ProgressChanged);
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(Worker_RunWorkerCompleted);
+            CMtimer.Tick += CheckMail_Tick;
+            m_toolTipClosingTimer.Tick += ToolTipClosingCallBack;
 
             // Инициализация dropzone.
             if (!System.IO.Directory.Exists("dropfiles")) System.IO.Directory.CreateDirectory("dropfiles");
@@ -515,7 +517,7 @@ namespace GetManySubmits
         private void MenuItem_Click_9(object sender, RoutedEventArgs e)
         {
             // Сохранить проект как...
-            newname wb = new newname(Sqlite.GlobalSettings["project"], "Сохранить проект как...");
+            newname wb = new newname(Path.GetFileNameWithoutExtension(Sqlite.GlobalSettings["project"]), "Сохранить проект как...");
             bool? result = wb.ShowDialog();
             if (result == true)
             {
@@ -682,7 +684,6 @@ namespace GetManySubmits
                     ButtonMail.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#00579a"));
                     m_toolTipBorder.BorderBrush = ButtonMail.Foreground;
                     CMtimer.Interval = TimeSpan.FromSeconds(Convert.ToInt32(Sqlite.GlobalSettings["mail_check_time"]));
-                    CMtimer.Tick += CheckMail_Tick;
                     CMtimer.Start();
                     CMmail_timerFlag = true;
                 }
@@ -727,7 +728,6 @@ namespace GetManySubmits
             m_toolTip.IsOpen = true;
             tooltip_timerFlag = false;
             m_toolTipClosingTimer.Interval = TimeSpan.FromSeconds(5);
-            m_toolTipClosingTimer.Tick += ToolTipClosingCallBack;
             m_toolTipClosingTimer.Start();
 
             if (Pop3Mail.count_url == -1)
