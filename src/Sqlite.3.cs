@@ -779,7 +779,7 @@ namespace GetManySubmits
             string tmphost;
             foreach (DBData item in list)
             {
-                tmphost = rgxwww.Replace(item.host, "").Replace("'", "''");
+                tmphost = rgxwww.Replace(item.host, "").ToLower().Replace("'", "''");
                 value.Add("'" + item.urlreg.Replace("'", "''") + "','" + tmphost + "','" + item.intidcatalog + "','" + System.DateTime.Now.ToString("yyyy\\/MM\\/dd HH:mm:ss") + "','" + item.intneedsmart + "'");
             }
 

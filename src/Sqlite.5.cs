@@ -46,8 +46,7 @@ namespace GetManySubmits
             List<string> blacklist = new();
             ObservableCollection<DBData> DBcoll = new();
             // Keyed by host or URL, depending on the queue setting, so that rows can later be
-            // emitted in queue order; Dictionary.Add throws if two main-table rows share the same
-            // key.
+            // emitted in queue order; of main-table rows that share a key only the first is kept.
             Dictionary<string, DBData> DBqueuecoll = new();
 
             // Status 4 asks for main-table rows that are absent from the queue, so the queue must
@@ -257,7 +256,7 @@ namespace GetManySubmits
                     {
                         queryHost = System.Text.Encoding.UTF8.GetString((byte[])r["urlreg"]);
                     }
-                    DBqueuecoll.Add(queryHost, new DBData
+                    DBqueuecoll.TryAdd(queryHost, new DBData
                     {
                         id = (int)(long)r["id"],
                         urlreg = System.Text.Encoding.UTF8.GetString((byte[])r["urlreg"]),
