@@ -41,8 +41,8 @@ namespace GetManySubmits
         /// </summary>
         bool need_update_tags = false;
         /// <summary>
-        /// Tags attached to the project, each with its AND or OR logic. Edited in memory here and
-        /// also passed to GetDBAll as the tag filter for the site lists.
+        /// Tags attached to the project, each with its СОДЕРЖИТ or НЕ СОДЕРЖИТ logic. Edited in
+        /// memory here and also passed to GetDBAll as the tag filter for the site lists.
         /// </summary>
         private ObservableCollection<DBtags> tags_list = new ObservableCollection<DBtags>(Sqlite.GetProjectTags());
         /// <summary>
@@ -1308,8 +1308,9 @@ namespace GetManySubmits
         }
 
         /// <summary>
-        /// Moves the selected pool tags into the project list, each with the AND or OR logic chosen
-        /// at the time of the click; the pool is trimmed by the refresh that follows.
+        /// Moves the selected pool tags into the project list, each with the СОДЕРЖИТ or НЕ
+        /// СОДЕРЖИТ logic chosen at the time of the click; the pool is trimmed by the refresh that
+        /// follows.
         /// </summary>
         private void Button_Click_12(object sender, RoutedEventArgs e)
         {

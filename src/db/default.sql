@@ -5,7 +5,8 @@
 -- Sites. urlreg, host and the text columns are read as bytes (BLOB, UTF-8 text), the flags as
 -- integers; InsertUrl gives only urlreg, host, idcatalog, dateadd and needsmart, the rest take
 -- their defaults. login, password, e-mail and tags live in backinfo, comments, urlsubmit and
--- cash_data, the form pause in pimp and the free-mouse flag in webalta_wr.
+-- cash_data, the form pause in pimp and the free-mouse flag in webalta_wr. cash_data starts empty,
+-- not NULL, so that a tag filter's NOT LIKE keeps the sites that have no tags.
 CREATE TABLE 'dbtable' (
 	'id' INTEGER PRIMARY KEY,
 	'urlreg' BLOB,
@@ -14,7 +15,7 @@ CREATE TABLE 'dbtable' (
 	'xmldsc' BLOB,
 	'backinfo' BLOB,
 	'comments' BLOB,
-	'cash_data' BLOB,
+	'cash_data' BLOB DEFAULT '',
 	'urlsubmit' BLOB,
 	'needsmart' INTEGER NOT NULL DEFAULT 0,
 	'idcatalog' INTEGER NOT NULL DEFAULT 0,
