@@ -161,7 +161,7 @@ namespace GetManySubmits
                     return;
                 }
 
-                string text = e.Key.ToString();
+                string text = (e.Key == Key.System ? e.SystemKey : e.Key).ToString();
                 // The target box is found by the sender's x:Name, so the handler must be attached
                 // to the box that should receive the text.
                 TextBox textBox = (TextBox)FindName(control.Name);
