@@ -62,7 +62,7 @@ namespace GetManySubmits
                             // count toward the reported total.
                             try
                             {
-                                string host = new Uri(url).Host;
+                                string host = Sqlite.rgxwww.Replace(new Uri(url).Host, "");
                                 finishedurl.Add(host);
                             }
                             catch
