@@ -343,7 +343,7 @@ namespace GetManySubmits
 
         /// <summary>
         /// A downloaded mail; the list has no columns, so it shows ToString: the start of the text
-        /// without tags.
+        /// without tags, styles and scripts.
         /// </summary>
         public class DBMail
         {
@@ -351,7 +351,7 @@ namespace GetManySubmits
 
             public override string ToString()
             {
-                string plain = Regex.Replace(htmlRegex.Replace(text ?? "", " "), @"\s+", " ").Trim();
+                string plain = Regex.Replace(htmlRegex.Replace(CSSRegex.Replace(JSRegex.Replace(text ?? "", " "), " "), " "), @"\s+", " ").Trim();
                 return plain.Length > 120 ? plain.Substring(0, 120) + "..." : plain;
             }
         }
