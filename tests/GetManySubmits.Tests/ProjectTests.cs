@@ -1,12 +1,14 @@
 /*
  * Tests of the project file (projects\*.asp): its text lists as the project window and the text
- * editor change them, the handing out of entries to the tabs, host statuses and the report, and
+ * editor change them, the handing out of entries and files to the tabs, host statuses and the report, and
  * opening a project, both the shipped template and an older file that GetProjectSettings upgrades.
  */
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Xunit;
 
 namespace GetManySubmits.Tests
@@ -44,6 +46,33 @@ namespace GetManySubmits.Tests
             Assert.Equal(new[] { "x", "y", "x", "y" }, Enumerable.Range(0, 4).Select(_ => Sqlite.GetOneDesc("keywords")));
             Assert.Equal("site.ru", Sqlite.GetOneDesc("url_short"));
             Assert.Equal("", Sqlite.GetOneDesc("email"));
+        }
+
+        [Fact]
+        public void ProjectFilesAreStoredAndHandedOutLeastUsedFirst()
+        {
+            string dir = Path.GetDirectoryName(Sqlite.CurrentDirectorProject);
+            File.WriteAllText(Path.Combine(dir, "logo.png"), "png");
+            File.WriteAllText(Path.Combine(dir, "about.txt"), "текст");
+            // projectedit saves the picked paths; a removed row is marked "DEL".
+            Sqlite.InsertDropFile2(new ObservableCollection<Sqlite.DBdropfiles2>
+            {
+                new() { path = Path.Combine(dir, "logo.png") }, new() { path = "DEL" },
+                new() { path = Path.Combine(dir, "missing.jpg") }, new() { path = Path.Combine(dir, "about.txt") }
+            });
+            Dictionary<string, int> files = Sqlite.GetAllDropFiles2().ToDictionary(f => f.filename, f => f.id);
+            Assert.Equal(new[] { "about.txt", "logo.png" }, files.Keys.Order());
+
+            Sqlite.DBdropfiles2 first = Sqlite.GetOneDropFiles2().Single();
+            Assert.Equal("logo.png|image/png|png", first.filename + "|" + first.type + "|" + Encoding.UTF8.GetString(Convert.FromBase64String(first.body)));
+            Assert.Equal("about.txt", Sqlite.GetOneDropFiles2().Single().filename);
+            Assert.Equal("logo.png", Sqlite.GetOneDropFiles2().Single().filename);
+            // projectedit asks for one file by its id, which leaves its count alone.
+            Assert.Equal("about.txt", Sqlite.GetOneDropFiles2(files["about.txt"]).Single().filename);
+            Assert.Equal("about.txt", Sqlite.GetOneDropFiles2().Single().filename);
+
+            Sqlite.RemoveDropFile2(new HashSet<int> { files["logo.png"] });
+            Assert.Equal(new[] { "about.txt" }, Sqlite.GetAllDropFiles2().Select(f => f.filename));
         }
 
         [Fact]

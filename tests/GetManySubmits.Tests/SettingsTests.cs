@@ -1,7 +1,8 @@
 /*
  * Tests of setting.db: the program settings, the learned field names (iq) as the tabs learn them
  * and the IQ window lists and deletes them, the page filters as the filter windows save, switch
- * and delete them and the tabs read them, and the search of the blacklist window.
+ * and delete them and the tabs read them, the success markers, and the search of the blacklist
+ * window.
  */
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -71,6 +72,21 @@ namespace GetManySubmits.Tests
 
             Sqlite.DelFilter(new List<int> { block.id, skip.id });
             Assert.Equal(new[] { "replace", "js" }, Sqlite.GetDBFilters().Select(f => f.type));
+        }
+
+        [Fact]
+        public void SuccessMarkersAreStoredAndForgotten()
+        {
+            // dbediturl registers the marker it saves with a site; the helpok window deletes them.
+            Sqlite.InsertHelpOk("спасибо за регистрацию");
+            Sqlite.InsertHelpOk("ваш сайт добавлен");
+            Sqlite.InsertHelpOk("");
+            Assert.Equal(new[] { "ваш сайт добавлен", "спасибо за регистрацию" }, Sqlite.GlobalHelpOk.Order());
+            Assert.Equal(2L, TestData.Sql(Sqlite.CurrentDirector + "\\setting.db", "SELECT count(*) FROM helpok"));
+
+            Sqlite.DelHelpOk(new HashSet<string> { "спасибо за регистрацию" });
+            Assert.Equal(new[] { "ваш сайт добавлен" }, Sqlite.GlobalHelpOk);
+            Assert.Equal("ваш сайт добавлен", TestData.Sql(Sqlite.CurrentDirector + "\\setting.db", "SELECT group_concat(dsc) FROM helpok"));
         }
 
         [Theory]

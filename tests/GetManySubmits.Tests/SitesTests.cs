@@ -1,12 +1,16 @@
 /*
  * Tests of the sites base (db\*.asd) and the lists beside it in setting.db: the import of new
- * sites with its three checks, categories, the blacklist, saved forms, the quick filter and the
- * work queue, each called in the order the windows call them. The rules they rest on follow:
- * duplicates by host or by urlreg as the queue setting says, and www. and Cyrillic hosts in
- * either spelling.
+ * sites with its three checks, categories, the blacklist, saved forms, one site edited and moved,
+ * the project's tag filter, the quick filter and the work queue, each called in the order the
+ * windows call them. The rules they rest on follow: duplicates by host or by urlreg as the queue
+ * setting says, and www. and Cyrillic hosts in either spelling.
  */
+using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Xunit;
 
 namespace GetManySubmits.Tests
@@ -128,6 +132,59 @@ namespace GetManySubmits.Tests
             Sqlite.ClearSmart(new List<int> { ids[0] });
             Assert.Equal("", Sqlite.GetOneUrl(ids[0])[0].xmldsc);
             Assert.Equal(new[] { "Нет", "Нет" }, Sqlite.GetDBAll().Select(r => r.xmldsc));
+        }
+
+        [Fact]
+        public void ProjectTagFilterKeepsSitesWithOrWithoutTheTag()
+        {
+            int[] ids = TestData.Import(0, "http://a.com/", "http://b.com/", "http://c.com/");
+            // A tab tags the site as it writes cash_data.
+            Sqlite.AddOneTag(ids[1], "\r\nshop\r\n");
+            // The two choices of projectedit's tags_logic combo, saved with the tag as it saves them.
+            XNamespace wpf = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+            XElement combo = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "projectedit.xaml")).Descendants(wpf + "ComboBox")
+                .Single(c => (string)c.Attribute(XName.Get("Name", "http://schemas.microsoft.com/winfx/2006/xaml")) == "tags_logic");
+            string[] logic = combo.Elements(wpf + "ComboBoxItem").Select(i => (string)i.Attribute("Content")).ToArray();
+            Assert.Equal(2, logic.Length);
+
+            Sqlite.SetProjectTags(new ObservableCollection<Sqlite.DBtags> { new() { tag = "shop", logic = logic[0] } });
+            Assert.Equal(new[] { ids[1] }, Sqlite.GetDBAll("", -1, false, 0, false, "1", Sqlite.GetProjectTags()).Select(r => r.id));
+            Sqlite.SetProjectTags(new ObservableCollection<Sqlite.DBtags> { new() { tag = "shop", logic = logic[1] } });
+            Assert.Equal(new[] { ids[0], ids[2] }, Sqlite.GetDBAll("", -1, false, 0, false, "1", Sqlite.GetProjectTags()).Select(r => r.id));
+        }
+
+        [Fact]
+        public void SiteIsEditedAndMovedAsTheEditorAndListMenusSaveIt()
+        {
+            int[] ids = TestData.Import(0, "http://a.com/reg", "http://b.com/reg");
+            Sqlite.InsertCatalog("Блоги");
+            int cat = Sqlite.GetCategors().Single().Key;
+
+            // dbediturl: the loaded row, changed and written back.
+            Sqlite.DBData site = Sqlite.GetOneUrl(ids[0]).Single();
+            site.urlreg = "http://new.com/reg";
+            site.host = "New.com";
+            site.title = "Сайт";
+            site.login = "user";
+            site.password = "secret";
+            site.email = "a@b.c";
+            site.tags = "\r\nseo\r\n";
+            site.form_pause = 1500;
+            site.freemouse = 1;
+            site.intidcatalog = cat;
+            Sqlite.UpdateOneUrl(new ObservableCollection<Sqlite.DBData> { site });
+            Sqlite.DBData saved = Sqlite.GetOneUrl(ids[0]).Single();
+            Assert.Equal("http://new.com/reg|new.com|Сайт|user|secret|a@b.c|\r\nseo\r\n|1500|1|" + cat,
+                string.Join("|", saved.urlreg, saved.host, saved.title, saved.login, saved.password, saved.email, saved.tags, saved.form_pause, saved.freemouse, saved.intidcatalog));
+            Assert.Equal(0, Sqlite.GetOneUrl(ids[1]).Single().intidcatalog);
+
+            // The list menus: to a category, out of every category (-1), to a registration mode.
+            Sqlite.UpdateIdCatalog(new List<int> { ids[1] }, cat);
+            Assert.Equal(ids, Sqlite.GetDBAll(catid: cat).Select(r => r.id));
+            Sqlite.UpdateIdCatalog(new List<int> { ids[0] }, -1);
+            Assert.Equal(new[] { ids[0] }, Sqlite.GetDBAll(catid: 0).Select(r => r.id));
+            Sqlite.UpdateIdSmart(ids.ToList(), 0);
+            Assert.All(ids, id => Assert.Equal(0, Sqlite.GetOneUrl(id).Single().intneedsmart));
         }
 
         [Fact]
