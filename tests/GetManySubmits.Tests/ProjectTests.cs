@@ -1,7 +1,8 @@
 /*
  * Tests of the project file (projects\*.asp): its text lists as the project window and the text
- * editor change them, the handing out of entries and files to the tabs, host statuses and the report, and
- * opening a project, both the shipped template and an older file that GetProjectSettings upgrades.
+ * editor change them, the handing out of entries and files to the tabs, host statuses and the
+ * report, and opening a project, both the shipped template and an older file that
+ * GetProjectSettings upgrades.
  */
 using System;
 using System.Collections.Generic;
