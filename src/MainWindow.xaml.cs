@@ -365,17 +365,15 @@ namespace GetManySubmits
                 // alternation, is selected without stopping. Example: catlist2 "Business,News",
                 // catlist "auto,car", stopwords "rent": "News" is selected exactly, "Auto repair"
                 // by pattern, and "Car rental" not at all.
-                Sqlite.JSforCatlist = "function takes () {let catlist2='" + Sqlite.ProjectSettings["catlist2"]
+                Sqlite.JSforCatlist = "function takes () {let catlist2='" + System.Web.HttpUtility.JavaScriptStringEncode(Sqlite.ProjectSettings["catlist2"])
                         + "'.toLowerCase().split(',');let catlist2_count=catlist2.length;let catlist=/(" + Sqlite.ProjectSettings["catlist"].Replace(",", "|") + ")/ig;let stopwords=/("
                         + Sqlite.ProjectSettings["stopwords"].Replace(",", "|") + ")/ig;let iptext = document.querySelectorAll('select'); for (i = 0; i < iptext.length; ++i) { let options=iptext[i].getElementsByTagName('option');  for (y=0;y < options.length; y++) { if ((catlist2_count>0&&catlist2.includes(options[y].textContent.toLowerCase())) "
                         + stopwords + ") {options[y].selected = true; break; } " + elseJSif + "  } } };takes ();";
                 // Same matching, but run on the select elements in each iframe's document body.
-                // Browsers allow reading contentWindow.document only for same-origin frames. Here
-                // option text is compared against the lowercased list as it stands, without
-                // lowercasing.
-                Sqlite.JSforCatlistFrame = "function takes () {let catlist2='" + Sqlite.ProjectSettings["catlist2"]
+                // Browsers allow reading contentWindow.document only for same-origin frames.
+                Sqlite.JSforCatlistFrame = "function takes () {let catlist2='" + System.Web.HttpUtility.JavaScriptStringEncode(Sqlite.ProjectSettings["catlist2"])
                         + "'.toLowerCase().split(',');let catlist2_count=catlist2.length;let catlist=/(" + Sqlite.ProjectSettings["catlist"].Replace(",", "|") + ")/ig;let stopwords=/("
-                        + Sqlite.ProjectSettings["stopwords"].Replace(",", "|") + ")/ig;document.querySelectorAll('iframe').forEach( item => {let iptext = item.contentWindow.document.body.querySelectorAll('select'); for (i = 0; i < iptext.length; ++i) { let options=iptext[i].getElementsByTagName('option');  for (y=0;y < options.length; y++) { if ((catlist2_count>0&&catlist2.includes(options[y].textContent)) "
+                        + Sqlite.ProjectSettings["stopwords"].Replace(",", "|") + ")/ig;document.querySelectorAll('iframe').forEach( item => {let iptext = item.contentWindow.document.body.querySelectorAll('select'); for (i = 0; i < iptext.length; ++i) { let options=iptext[i].getElementsByTagName('option');  for (y=0;y < options.length; y++) { if ((catlist2_count>0&&catlist2.includes(options[y].textContent.toLowerCase())) "
                         + stopwords + ") {options[y].selected = true; break; } " + elseJSif + "  } }}); };takes ();";
             }
 
