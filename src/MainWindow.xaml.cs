@@ -38,7 +38,7 @@ namespace GetManySubmits
         private bool selectlist = false;
         /// <summary>
         /// Two-tick switch for m_toolTipClosingTimer. A finished mail check resets it to false, the
-        /// first tick sets it true, and the next tick closes the popup.
+        /// first tick sets it true, and the next tick closes the popup and stops the timer.
         /// </summary>
         private bool tooltip_timerFlag = false; 
         /// <summary>
@@ -784,9 +784,10 @@ namespace GetManySubmits
         private void ToolTipClosingCallBack(object sender, EventArgs e)
         {
             // The first tick after a finished check only sets the flag; the second closes the
-            // popup. DispatcherTimer ticks already run on the UI thread.
+            // popup and stops the timer. DispatcherTimer ticks already run on the UI thread.
             if (tooltip_timerFlag)
             {
+                m_toolTipClosingTimer.Stop();
                 Dispatcher.Invoke(() => { m_toolTip.IsOpen = false; });
                 return;
             }
