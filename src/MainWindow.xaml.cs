@@ -833,8 +833,11 @@ namespace GetManySubmits
             GetManySubmits.Properties.Settings.Default.Save();
 
             // Empties the relative dropfiles folder before exit, matching the cleanup done when a
-            // project with drop files loads.
-            if (System.IO.Directory.Exists("dropfiles")) System.IO.Directory.GetFiles("dropfiles").ToList().ForEach(System.IO.File.Delete);
+            // project with drop files loads. Deletion errors, such as a locked file, are swallowed
+            // so closing continues.
+            if (System.IO.Directory.Exists("dropfiles"))
+                try { System.IO.Directory.GetFiles("dropfiles").ToList().ForEach(System.IO.File.Delete); }
+                catch { }
 
             // Forces a collection and waits for finalizers before the process ends.
             GC.Collect();
