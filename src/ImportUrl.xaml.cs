@@ -747,7 +747,8 @@ namespace GetManySubmits
 
             if (queuesize == 0)
             {
-                MessageBox.Show("Список запросов пуст", this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                // The window title may be read only on the UI thread, so the message is shown there.
+                this.Dispatcher.Invoke(() => MessageBox.Show("Список запросов пуст", this.Title, MessageBoxButton.OK, MessageBoxImage.Error));
                 ((BackgroundWorker)sender).ReportProgress(100, "Список запросов пуст. Парсинг остановлен.");
                 e.Cancel = true;
                 return;
