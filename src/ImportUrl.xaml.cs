@@ -967,10 +967,14 @@ namespace GetManySubmits
                                         Match urlMatcher = rgxxmlurl.Match(XML);
                                         while (urlMatcher.Success)
                                         {
-                                            // newurls is shared with the UI thread, which reads it
-                                            // in worker_ProgressChanged while this loop appends.
-                                            this.newurls.Add(urlMatcher.Groups[1].Value.Replace("&amp;", "&"));
-                                            this.logurls.Add(new Sqlite.UrlLog() { Url = urlMatcher.Groups[1].Value.Replace("&amp;", "&"), Keyword = query, SearchSystem = SearchSystem });
+                                            // newurls and logurls are shared with the UI thread,
+                                            // which reads them in worker_ProgressChanged and the
+                                            // menu handlers, so the adds are made on that thread.
+                                            this.Dispatcher.Invoke(() =>
+                                            {
+                                                this.newurls.Add(urlMatcher.Groups[1].Value.Replace("&amp;", "&"));
+                                                this.logurls.Add(new Sqlite.UrlLog() { Url = urlMatcher.Groups[1].Value.Replace("&amp;", "&"), Keyword = query, SearchSystem = SearchSystem });
+                                            });
                                             urlMatcher = urlMatcher.NextMatch();
                                             foundcount++;
                                         }
