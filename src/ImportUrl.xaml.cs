@@ -754,7 +754,7 @@ namespace GetManySubmits
                 return;
             }
 
-            HttpClientHandler clientHandler = new HttpClientHandler();
+            using HttpClientHandler clientHandler = new HttpClientHandler();
 
             // При наличии прокси:
             if (!String.IsNullOrEmpty(Sqlite.GlobalSettings["proxy"]) && Sqlite.GlobalSettings["proxy_enable"] == "1")
@@ -778,9 +778,10 @@ namespace GetManySubmits
                 }
             }
 
-            HttpClient client = clientHandler == null ? new HttpClient() : new HttpClient(clientHandler);
-            // One client serves the balance check and every search request; each request is waited
-            // on with GetAwaiter().GetResult(), which blocks this worker thread, not the UI.
+            using HttpClient client = clientHandler == null ? new HttpClient() : new HttpClient(clientHandler);
+            // One client serves the balance check and every search request and is disposed with its
+            // handler when the run ends; each request is waited on with GetAwaiter().GetResult(),
+            // which blocks this worker thread, not the UI.
             client.Timeout = TimeSpan.FromSeconds(30);
             client.DefaultRequestHeaders.Add("User-Agent", BrowserTabItemUC.useragent);
             // The engine path and credentials are concatenated into the query string as stored;
