@@ -1054,6 +1054,12 @@ namespace GetManySubmits
             this.XmlriverProgress.Value = 100;
             this.XmlriverStart.Content = "Запустить сбор данных";
             this.XmlriverStart.IsEnabled = true;
+            // An exception outside the request handlers (e.g. a malformed proxy address) ends the
+            // run here, so it is logged rather than passed over.
+            if (e.Error != null)
+            {
+                this.AddLogs("Критическая ошибка: " + e.Error.Message);
+            }
             this.AddLogs("Работа завершена.");
             if (this.OutListUrls.Items.Count > 0)
             {
