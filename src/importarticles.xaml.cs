@@ -139,8 +139,9 @@ namespace GetManySubmits {
 		private void go_Click(object sender, RoutedEventArgs e) {
 			if(filename.Text?.Length != 0) {
 				// Appends the whole file without resetting the filter first, unlike paste, drop
-				// and generation.
-				originaltxt+="\r\n"+File.ReadAllText(filename.Text);
+				// and generation. Like pasted text it goes through WinEOF, so LF-only files split
+				// into rows too.
+				originaltxt+="\r\n"+WinEOF(File.ReadAllText(filename.Text));
 				ImportToTable(originaltxt.Split("\r\n", System.StringSplitOptions.RemoveEmptyEntries).ToList());
 			} else { MessageBox.Show("Выберите файл для загрузки", Title, MessageBoxButton.OK, MessageBoxImage.Error); }
 		}
@@ -156,7 +157,7 @@ namespace GetManySubmits {
 			if(e.Data.GetDataPresent(DataFormats.FileDrop)) {
 				if(e.Data.GetData(DataFormats.FileDrop) is string[] files && files.Length > 0) {
 					foreach(var filename in files) {
-						originaltxt+="\r\n"+File.ReadAllText(filename);
+						originaltxt+="\r\n"+WinEOF(File.ReadAllText(filename));
 					}
 					ImportToTable(originaltxt.Split("\r\n", System.StringSplitOptions.RemoveEmptyEntries).ToList());
 				}
