@@ -469,6 +469,9 @@ namespace GetManySubmits {
 						if(v > 1) {
 							// The count is capped at the option total, so {a|b}**5** yields pairs.
 							if(v > dict_tmp) { v = dict_tmp; }
+							// Each group starts from a space, so a custom join text applies only
+							// to the group that gives it.
+							v_eq = " ";
 							if(m.Groups[3].Value.Length > 0) {
 								v_eq = m.Groups[3].Value.Replace("*", "");
 							}
