@@ -532,6 +532,8 @@ namespace GetManySubmits {
 							buff_txt = buff_txt.Replace(m.Groups[0].Value, out_choice);
 						}
 					}
+					// A stop during expansion leaves placeholders in buff_txt, so that row is not kept.
+					if(worker.CancellationPending) { e.Cancel = true; break; }
 					if(!good_row.Contains(buff_txt)) {
 						good_row.Add(buff_txt);
 						local_needrow--;
