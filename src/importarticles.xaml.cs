@@ -556,11 +556,12 @@ namespace GetManySubmits {
 			pbCalculationProgress.Value = e.ProgressPercentage;
 		}
 		/// <summary>
-		/// This runs after cancellation as well, so the rows found before stopping are still
-		/// appended.
+		/// This runs after cancellation or an error as well, so the rows found before stopping are
+		/// still appended; an error is reported first.
 		/// </summary>
 		private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
 			StarGen.Content = "Начать генерацию";
+			if(e.Error != null) { MessageBox.Show("Ошибка генерации: " + e.Error.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error); }
 			ListUpdate(true);
 		}
 		private void ListUpdate(bool cache = false) {
