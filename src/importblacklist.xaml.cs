@@ -44,26 +44,26 @@ namespace GetManySubmits
         {
             if (filename.Text!="")
             { 
-                // Distinct drops repeated lines, so the count reflects unique lines: two identical
-                // lines plus an empty one give a count of 2, not 3.
+                // Distinct drops repeated lines before they are read; the count reported is the
+                // number of hosts collected, so empty lines and unparsable ones are not counted.
                 string[] lines = File.ReadAllLines(filename.Text).Distinct().ToArray();
                 string url;
                 List<string> finishedurl = new List<string>();
                 int count = 0;
                 if (lines.Length>0)
                 {
-                    count = lines.Length;
                     foreach (var item in lines)
                     {
                         if (item.Length>0)
                         {					  
                             url = Sqlite.CheckHaveHttp(item);
-                            // Lines that cannot form a Uri are skipped silently, yet they still
-                            // count toward the reported total.
+                            // Lines that cannot form a Uri are skipped silently and are not
+                            // counted.
                             try
                             {
                                 string host = Sqlite.rgxwww.Replace(new Uri(url).Host, "");
                                 finishedurl.Add(host);
+                                count++;
                             }
                             catch
                             {
