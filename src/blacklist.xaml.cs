@@ -1,8 +1,8 @@
 /*
  * Shows the domain blocklist in a searchable list and lets the user copy, save, import and delete
  * the selected entries. The full list is read into the list field, and each keystroke in the
- * search box filters that cached copy and rebinds the ListView. Only the initial load and deletion
- * reread the database. Copy, save and delete all act on the current selection. After every change
+ * search box filters that cached copy and rebinds the ListView. Only the initial load, import and
+ * deletion reread the database. Copy, save and delete all act on the current selection. After every change
  * the status bar shows the total and selected counts.
  */
 using System.Windows;
@@ -194,7 +194,8 @@ namespace GetManySubmits
             var add = new importblacklist().ShowDialog();
             if (add == true)
             {
-                SearchSys();
+                // The list is reread from the database so the imported domains appear.
+                SearchSys(true);
             }
         }
 
