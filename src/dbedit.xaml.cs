@@ -168,8 +168,9 @@ namespace GetManySubmits
         }
         private void CategoryList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            
-            
+            // A rebind can leave the combo with no selection; there is no category to query then.
+            if (CategoryList.SelectedItem == null)
+                return;
             SearchSys(true);
 
         }
@@ -316,8 +317,8 @@ namespace GetManySubmits
 
         /// <summary>
         /// After the category editor reports changes, the filter is reset to its first entry and
-        /// Sqlite.GetUrls is called. The site list is then queried again and both category combos
-        /// are rebound.
+        /// Sqlite.GetUrls is called. The site list is then queried again, both category combos
+        /// are rebound, and the filter is set to its first entry again.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
@@ -329,8 +330,9 @@ namespace GetManySubmits
                 Sqlite.GetUrls();
                 SearchSys(true);
                 needreload = true;
-                CategoryList.ItemsSource = Sqlite.GetCategors(all: true);
+                CategoryList.ItemsSource = Sqlite.GetCategors(all: true, nocat: true);
                 CategoryListCMenu.ItemsSource = Sqlite.GetCategors(false, true);
+                CategoryList.SelectedIndex = 0;
             }
         }
 
@@ -505,6 +507,7 @@ namespace GetManySubmits
                     }
                     Sqlite.MergeTags(tags, result.ToString().Trim().ToLower());
                     Refreshe_Table_Tags(true);
+                    needreload = true;
 
                 }
             }
@@ -532,6 +535,7 @@ namespace GetManySubmits
                     }
                     Sqlite.MergeTags(tags, "");
                     Refreshe_Table_Tags(true);
+                    needreload = true;
 
                 }
             }
