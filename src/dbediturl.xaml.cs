@@ -67,8 +67,8 @@ namespace GetManySubmits
             {
                 // Stored tags are wrapped in CRLF, so Trim drops the outer breaks before the
                 // split; e.g. "\r\nnews\r\nblog\r\n" becomes ["news","blog"], with repeats
-                // removed.
-                tags_list.AddRange((dbdata[0].tags).Trim().ToLower().Split(new[] { "\r\n" }, StringSplitOptions.None).Distinct().ToArray());
+                // removed, and an empty list stored as "\r\n\r\n" gives no tags.
+                tags_list.AddRange((dbdata[0].tags).Trim().ToLower().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).Distinct().ToArray());
             }
             BaseUrl = dbdata[0].urlreg;
             urlreg.Text = BaseUrl;
@@ -154,7 +154,16 @@ namespace GetManySubmits
             string urlAddHostname = "";
             if (Sqlite.GlobalSettings["queue"] == "host")
             {
-                urlAddHostname = new Uri(urlGetHostname).Host.ToLower();
+                // A malformed address gets the same message SaveAll gives instead of a crash.
+                try
+                {
+                    urlAddHostname = new Uri(urlGetHostname).Host.ToLower();
+                }
+                catch
+                {
+                    MessageBox.Show("Домен в URL пустой", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
             }
             else
             {
@@ -469,7 +478,7 @@ namespace GetManySubmits
         /// <summary>
         /// One selected tag is renamed in place at its index; several are removed and replaced by a
         /// single new name, e.g. "blog" and "blogs" merged as "blog" leave one "blog". A null
-        /// response means the prompt was cancelled and nothing changes.
+        /// response means the prompt was cancelled and nothing changes; a blank name is refused.
         /// </summary>
         private void TagEdit()
         {
@@ -488,6 +497,11 @@ namespace GetManySubmits
                     // New names are trimmed and lowercased, the same form the constructor gives
                     // loaded tags.
                     string response_str = response.ToString().Trim().ToLower();
+                    if (response_str.Length == 0)
+                    {
+                        MessageBox.Show("Новое название не может быть пустым", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
+                    }
                     if (count == 1)
                     {
                         var del = tags_list.FindIndex(s => s == ListUrlTags.SelectedItems[0].ToString());
