@@ -75,9 +75,10 @@ namespace GetManySubmits
                 string title = "Переименование";
                 kvp = (KeyValuePair<int, string>)ListAllCat.SelectedItems[0];
                 var res = Dialog.Prompt("Введите новое название", title, kvp.Value, Dialog.InputType.Text);
-                // A null result means the prompt was cancelled; otherwise the name is trimmed
-                // before saving, so "  News " is stored as "News".
-                if (res != null)
+                // A null result means the prompt was cancelled, and a blank name is ignored the
+                // same way; otherwise the name is trimmed before saving, so "  News " is stored
+                // as "News".
+                if (res != null && res.ToString().Trim() != "")
                 {
                     Sqlite.UpdateNameCatalog(kvp.Key, res.ToString().Trim());
                     ListAllCat.ItemsSource = Sqlite.GetCategors();
@@ -131,9 +132,9 @@ namespace GetManySubmits
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            // Only an exactly empty box is rejected; unlike rename, the text is inserted without
+            // An empty or blank box is rejected; unlike rename, the text is inserted without
             // trimming.
-            if (NewCatName.Text != "")
+            if (NewCatName.Text.Trim() != "")
             {
                 Sqlite.InsertCatalog(NewCatName.Text);
                 needreload = true;
