@@ -205,12 +205,24 @@ namespace GetManySubmits
 
 
         /// <summary>
-        /// Saves in a fixed order: the ordinary settings are written first and always, then the
-        /// restart group is handled. Each combo box is cast to ComboBoxItem to read its Tag, so
-        /// every combo box needs a selection at this point.
+        /// Saves in a fixed order: the numeric boxes are checked first, the ordinary settings are
+        /// then written, then the restart group is handled. Each combo box is cast to
+        /// ComboBoxItem to read its Tag, so every combo box needs a selection at this point.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
+            // The readers of the numeric settings convert them to int, so a number too long for
+            // an int is reported and nothing is saved.
+            foreach (TextBox number in new[] { tabs, pause, mail_check_time, mail_count_check, mail_count_trends, mail_delay_trends })
+            {
+                string digits = Regex.Replace(number.Text, "[^0-9]", "", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+                if (digits.Length > 0 && !int.TryParse(digits, out _))
+                {
+                    MessageBox.Show("Слишком большое число: " + digits, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
+            }
+
             // An empty home page becomes "about:blank" before it is passed through
             // Sqlite.CheckHaveHttp.
             if (homepage.Text == "")
