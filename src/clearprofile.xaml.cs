@@ -93,6 +93,13 @@ namespace GetManySubmits
 
             if(x > 0)
             {
+                // Before the hidden Xweb has its CoreWebView2 nothing could be cleared, so the
+                // user is told to retry and the window stays open.
+                if (Xweb.CoreWebView2 == null)
+                {
+                    MessageBox.Show("Профиль ещё загружается, повторите очистку через несколько секунд", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 // Tag holds the span in hours, e.g. "168" for seven days; "0" sends
                 // ClearAutofillData down its all-time branch.
                 int pastHours = Convert.ToInt32(((ComboBoxItem)cleartime.SelectedItem).Tag.ToString());
