@@ -49,8 +49,12 @@ namespace GetManySubmits
                     {
                         Xweb.CoreWebView2.BasicAuthenticationRequested += new EventHandler<CoreWebView2BasicAuthenticationRequestedEventArgs>((_, args) =>
                         {
-                            args.Response.UserName = proxyauth[0];
-                            args.Response.Password = proxyauth[1];
+                            // Логин и пароль прокси отдаются только на запрос самого прокси.
+                            if (IsProxyChallenge(args.Uri))
+                            {
+                                args.Response.UserName = proxyauth[0];
+                                args.Response.Password = proxyauth[1];
+                            }
                         });
                     }
                 }

@@ -214,6 +214,18 @@ namespace GetManySubmits
         }
 
         /// <summary>
+        /// Tells whether a basic-auth challenge comes from the proxy itself: WebView2 gives the
+        /// proxy's address as the challenge's Uri, so its host and port must be those of the part
+        /// of the proxy setting before "@". A website's own challenge gets no proxy login.
+        /// </summary>
+        public static bool IsProxyChallenge(string uri)
+        {
+            string proxyhost = GlobalSettings["proxy"].Split("@")[0];
+            return Uri.TryCreate(uri, UriKind.Absolute, out Uri authuri) && Uri.TryCreate(proxyhost.Contains("://") ? proxyhost : "http://" + proxyhost, UriKind.Absolute, out Uri proxyuri)
+                && authuri.Host == proxyuri.Host && authuri.Port == proxyuri.Port;
+        }
+
+        /// <summary>
         /// Answers every WebView2 permission request with the state chosen by the permissionstate
         /// setting. Any value other than "1" or "2" leaves the browser default.
         /// </summary>

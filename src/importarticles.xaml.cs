@@ -239,15 +239,18 @@ namespace GetManySubmits {
 		  Microsoft.Web.WebView2.Core.CoreWebView2InitializationCompletedEventArgs e) {
 			// Runs only when proxy use is switched on and a proxy string exists. The string is
 			// split at '@', and the part after it is split at ':'. For "x@u:p", basic-auth
-			// requests in the preview are answered with user "u" and password "p".
+			// requests of the proxy x in the preview are answered with user "u" and password "p".
 			if(!string.IsNullOrEmpty(GlobalSettings["proxy"]) && GlobalSettings["proxy_enable"]=="1") {
 				string[] arrproxy = GlobalSettings["proxy"].Split("@");
 				if(arrproxy.Length==2) {
 					string[] proxyauth = arrproxy[1].Split(":");
 					if(proxyauth.Length==2) {
 						Xweb.CoreWebView2.BasicAuthenticationRequested += (_, args) => {
-							args.Response.UserName = proxyauth[0];
-							args.Response.Password = proxyauth[1];
+							// Логин и пароль прокси отдаются только на запрос самого прокси.
+							if(IsProxyChallenge(args.Uri)) {
+								args.Response.UserName = proxyauth[0];
+								args.Response.Password = proxyauth[1];
+							}
 						};
 					}
 				}
