@@ -373,9 +373,9 @@ namespace GetManySubmits
         /// <summary>
         /// Merges stored xmldsc logs into GlobalSmartDB, reading the newest rows first. For each
         /// path-and-query key it keeps the set of values that followed that address in the logs.
-        /// Each log is split on \r\n. A line counts only if it starts with http and ends with }.
-        /// Each counted line is split on &gt;; the first part gives the key and the second part is
-        /// added to that key's set.
+        /// Each log is split on \r\n. A line counts only if it starts with http, ends with } and
+        /// holds a &gt;. Each counted line is split on &gt;; the first part gives the key and the
+        /// second part is added to that key's set.
         /// </summary>
         static public void UpdateGlobalSmartDB()
         {
@@ -411,7 +411,7 @@ namespace GetManySubmits
                                     // uses \r\n.
                                     separatingStrings[0] = ">";
                                     pair = item.Split(separatingStrings, System.StringSplitOptions.None);
-                                    if (pair.Length != 0 && pair[0].Length > 0)
+                                    if (pair.Length > 1 && pair[0].Length > 0)
                                     {
                                         try
                                         {

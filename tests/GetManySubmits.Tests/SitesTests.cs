@@ -123,11 +123,13 @@ namespace GetManySubmits.Tests
             int[] ids = TestData.Import(0, "http://a.com/", "http://b.com/");
             Sqlite.GlobalSmartDB.Clear();
             // A tab saves each sent form as "page>field names" with the sent data as JSON.
-            Sqlite.SetSmart(ids[0], new Dictionary<string, string> { { "http://a.com/reg?step=1>loginemail", "{\"login\":\"login\"}" } });
+            Sqlite.SetSmart(ids[0], new Dictionary<string, string> { { "http://a.com/reg?step=1>loginemail", "{\"login\":\"login\"}" }, { "http://a.com/thanks", "{}" } });
 
             Assert.Equal(new[] { "Да", "Нет" }, Sqlite.GetDBAll().Select(r => r.xmldsc));
             Sqlite.UpdateGlobalSmartDB();
+            // A line with no > in it is passed over.
             Assert.Equal(new[] { "loginemail|{\"login\":\"login\"}" }, Sqlite.GlobalSmartDB["/reg?step=1"]);
+            Assert.Single(Sqlite.GlobalSmartDB);
 
             Sqlite.ClearSmart(new List<int> { ids[0] });
             Assert.Equal("", Sqlite.GetOneUrl(ids[0])[0].xmldsc);
