@@ -109,7 +109,7 @@ namespace GetManySubmits
                 for (int z = 0; z < first.Length; z++)
                     first[z] = second[z];
             }
-            return second[target.Length];
+            return first[target.Length];
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace GetManySubmits
         public static double CalculateSimilarity(string source, string target)
         {
             int levenshteinDistance = LevenshteinDistance(source, target);
-            return 1.0 - ((double)levenshteinDistance / Math.Max(source.Length, target.Length));
+            return levenshteinDistance == 0 ? 1.0 : 1.0 - ((double)levenshteinDistance / Math.Max(source.Length, target.Length));
         }
         internal static bool CheckNumber(string text)
         {

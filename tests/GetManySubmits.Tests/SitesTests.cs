@@ -134,6 +134,10 @@ namespace GetManySubmits.Tests
             Sqlite.ClearSmart(new List<int> { ids[0] });
             Assert.Equal("", Sqlite.GetOneUrl(ids[0])[0].xmldsc);
             Assert.Equal(new[] { "Нет", "Нет" }, Sqlite.GetDBAll().Select(r => r.xmldsc));
+
+            // A tab compares a page's field names with the saved ones by similarity.
+            Assert.Equal(3, Sqlite.LevenshteinDistance("", "abc"));
+            Assert.Equal(1.0, Sqlite.CalculateSimilarity("", ""));
         }
 
         [Fact]
