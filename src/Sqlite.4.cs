@@ -350,6 +350,7 @@ namespace GetManySubmits
 
 				m_dbConnection.Close();
 			}
+			CountStatusUrls[999] = 0;
 		}
 
 		public static void InsertReport(string url)

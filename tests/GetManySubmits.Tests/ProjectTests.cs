@@ -112,6 +112,9 @@ namespace GetManySubmits.Tests
             Sqlite.InsertReport("http://a.com/ok");
             Sqlite.InsertReport("http://a.com/ok");
             Assert.Equal(2, Sqlite.GetProjectReport().Count);
+            Sqlite.ClearProjectReport();
+            Assert.Empty(Sqlite.GetProjectReport());
+            Assert.Equal(0, Sqlite.CountStatusUrls[999]);
         }
 
         [Fact]
