@@ -624,10 +624,19 @@ namespace GetManySubmits
 								commandProject.ExecuteNonQuery();
 								// dropfiles2 has a different shape from the tables above:
 								// filename, count, body and type, with no id column and no primary
-								// key.
+								// key, and each column gets its own index. An earlier upgrade put
+								// dropfiles2_count on dropfiles, so it is dropped and built again.
 								commandProject.CommandText = "CREATE TABLE IF NOT EXISTS 'dropfiles2' ('filename' TEXT,  'count' INTEGER,  'body' TEXT, 'type' TEXT );";
 								commandProject.ExecuteNonQuery();
-								commandProject.CommandText = "CREATE INDEX IF NOT EXISTS 'dropfiles2_count' ON 'dropfiles' ( 'count' ASC );";
+								commandProject.CommandText = "DROP INDEX IF EXISTS 'dropfiles2_count';";
+								commandProject.ExecuteNonQuery();
+								commandProject.CommandText = "CREATE INDEX IF NOT EXISTS 'dropfiles2_count' ON 'dropfiles2' ( 'count' ASC );";
+								commandProject.ExecuteNonQuery();
+								commandProject.CommandText = "CREATE INDEX IF NOT EXISTS 'dropfiles2_filename' ON 'dropfiles2' ( 'filename' );";
+								commandProject.ExecuteNonQuery();
+								commandProject.CommandText = "CREATE INDEX IF NOT EXISTS 'dropfiles2_body' ON 'dropfiles2' ( 'body' );";
+								commandProject.ExecuteNonQuery();
+								commandProject.CommandText = "CREATE INDEX IF NOT EXISTS 'dropfiles2_type' ON 'dropfiles2' ( 'type' );";
 								commandProject.ExecuteNonQuery();
 								// settings keeps one value per name, with name as the PRIMARY KEY,
 								// so reading it into a dictionary cannot meet a duplicate key. The

@@ -149,8 +149,10 @@ namespace GetManySubmits.Tests
         {
             string old = Sqlite.CurrentDirector + "\\projects\\old.asp";
             File.Copy(Sqlite.CurrentDirectorProject, old);
-            // An older file: no taglist, no report_url index, its settings still in data.
+            // An older file: no taglist, no report_url index, no dropfiles2 but the dropfiles2_count
+            // index an earlier upgrade built on dropfiles, its settings still in data.
             TestData.Sql(old, "DROP TABLE taglist; DROP INDEX report_url; DELETE FROM settings;"
+                + "DROP TABLE dropfiles2; CREATE INDEX dropfiles2_count ON dropfiles (count);"
                 + "INSERT INTO data (name, value, view) VALUES ('catlist', 'Новости', 1), ('pop3_server', 'pop.mail.ru', 1), ('url_short', '', 1);"
                 + "UPDATE data SET value='x@y.z' WHERE name='email'; UPDATE data SET value='Телефон' WHERE name='fields12';");
             Sqlite.CurrentDirectorProject = old;
@@ -161,6 +163,7 @@ namespace GetManySubmits.Tests
 
             Assert.Equal(129L, TestData.Sql(old, "SELECT count(*) FROM sqlite_master WHERE type='index' AND name NOT LIKE 'sqlite_autoindex%'"));
             Assert.Equal(0L, TestData.Sql(old, "SELECT count(*) FROM taglist"));
+            Assert.Equal(4L, TestData.Sql(old, "SELECT count(*) FROM sqlite_master WHERE type='index' AND tbl_name='dropfiles2'"));
             Assert.Equal(0L, TestData.Sql(old, "SELECT count(*) FROM data WHERE name IN ('catlist', 'pop3_server', 'url_short')"));
             // Filled values are emptied and shown, the titles lists shown, field labels kept.
             Assert.Equal("", TestData.Sql(old, "SELECT value FROM data WHERE name='email'"));
