@@ -66,16 +66,18 @@ namespace GetManySubmits
 					// sqlite_autoindex_ ones. SQLite generates those by itself for PRIMARY KEY and
 					// UNIQUE constraints on non-integer keys, such as the text name key of
 					// settings. Only explicitly created indexes take part in the check below.
-					SQLiteCommand indexCommand = new()
+					using SQLiteCommand indexCommand = new()
 					{
 						Connection = connectionProject,
 						CommandText = $"SELECT count(*) as cnt FROM sqlite_master WHERE type = 'index' AND name NOT LIKE 'sqlite_autoindex%'"
 					};
-					SQLiteDataReader whIndexCommand = indexCommand.ExecuteReader();
-					// count(*) always returns exactly one row, so the loop body runs once. The
-					// value comes back boxed as a 64-bit integer, so it is unboxed as long first;
-					// a direct (int) cast of the boxed value would throw InvalidCastException.
-					while (whIndexCommand.Read()) { count_index = (int)((long)whIndexCommand["cnt"]); }
+					using (SQLiteDataReader whIndexCommand = indexCommand.ExecuteReader())
+					{
+						// count(*) always returns exactly one row, so the loop body runs once. The
+						// value comes back boxed as a 64-bit integer, so it is unboxed as long first;
+						// a direct (int) cast of the boxed value would throw InvalidCastException.
+						while (whIndexCommand.Read()) { count_index = (int)((long)whIndexCommand["cnt"]); }
+					}
 
 					// The whole upgrade is keyed on the exact number of named indexes. A count of
 					// 129 skips it, and any other count, lower or higher, runs every step below,
@@ -93,7 +95,7 @@ namespace GetManySubmits
 					// The scan only happens on the upgrade path and reads data before any table is
 					// created or any transaction begins. A file without a data table therefore
 					// fails at this SELECT and leaves the database untouched.
-					SQLiteCommand selectCommand = new()
+					using SQLiteCommand selectCommand = new()
 						{
 							Connection = connectionProject,
 							CommandText = $"SELECT * FROM data"
@@ -101,44 +103,46 @@ namespace GetManySubmits
 						// Each row of data is examined to decide whether it is deleted, moved to
 						// settings, reset or kept. The reader stays open while the list is built,
 						// which is why no row is modified until the loop has finished.
-						SQLiteDataReader wh = selectCommand.ExecuteReader();
-						while (wh.Read())
+						using (SQLiteDataReader wh = selectCommand.ExecuteReader())
 						{
-							// name is cast straight to string, so a NULL name would throw
-							// InvalidCastException here and end the call before anything has
-							// changed.
-							string name = (string)wh["name"];
-							// A NULL value is read as an empty string, so NULL and '' take the
-							// same branches below. A NULL value therefore never counts as
-							// non-empty for the reset rule.
-							string value = (wh.IsDBNull(wh.GetOrdinal("value"))) ? "" : (string)wh["value"];
-							// view is unboxed through long just like count_index. A NULL view
-							// throws here because DBNull cannot be unboxed.
-							int view = (int)((long)wh["view"]);
-							// Single quotes are doubled because the name is inserted into a
-							// single-quoted SQL literal. For example, a name it's becomes it''s,
-							// and the queued statement still matches the original row.
-							string safeName = name.Replace("'", "''");
+							while (wh.Read())
+							{
+								// name is cast straight to string, so a NULL name would throw
+								// InvalidCastException here and end the call before anything has
+								// changed.
+								string name = (string)wh["name"];
+								// A NULL value is read as an empty string, so NULL and '' take the
+								// same branches below. A NULL value therefore never counts as
+								// non-empty for the reset rule.
+								string value = (wh.IsDBNull(wh.GetOrdinal("value"))) ? "" : (string)wh["value"];
+								// view is unboxed through long just like count_index. A NULL view
+								// throws here because DBNull cannot be unboxed.
+								int view = (int)((long)wh["view"]);
+								// Single quotes are doubled because the name is inserted into a
+								// single-quoted SQL literal. For example, a name it's becomes it''s,
+								// and the queued statement still matches the original row.
+								string safeName = name.Replace("'", "''");
 
-							// A url_short row is deleted outright and its value is not kept. The
-							// visible label list instead gets a generated url_short entry, added
-							// right after url in the Dlist loop whenever url has view 1.
-							if (name == "url_short")
-							{
-								queries.Add($"DELETE FROM data WHERE name='{safeName}'");
+								// A url_short row is deleted outright and its value is not kept. The
+								// visible label list instead gets a generated url_short entry, added
+								// right after url in the Dlist loop whenever url has view 1.
+								if (name == "url_short")
+								{
+									queries.Add($"DELETE FROM data WHERE name='{safeName}'");
+								}
+								else if (name == "report" || name == "catlist" || name == "catlist2" || name == "stopwords" || name.StartsWith("pop3_", StringComparison.OrdinalIgnoreCase) || name.StartsWith("tags_", StringComparison.OrdinalIgnoreCase))
+								{
+									// This branch catches rows named report, catlist, catlist2 or
+									// stopwords, and any name beginning with pop3_ or tags_ in any
+									// letter case, so POP3_host also matches. Their value is saved
+									// before the row is queued for deletion. Once the queue has run,
+									// the only copy is the one handed to SetSettingsProject.
+									tempValues.Add(name, value);
+									queries.Add($"DELETE FROM data WHERE name='{safeName}'");
+								}
+								else if (value.Length > 0 && !(name.StartsWith("fields", StringComparison.OrdinalIgnoreCase)))
+									queries.Add($"UPDATE data SET value='',view=1 WHERE name='{safeName}'");
 							}
-							else if (name == "report" || name == "catlist" || name == "catlist2" || name == "stopwords" || name.StartsWith("pop3_", StringComparison.OrdinalIgnoreCase) || name.StartsWith("tags_", StringComparison.OrdinalIgnoreCase))
-							{
-								// This branch catches rows named report, catlist, catlist2 or
-								// stopwords, and any name beginning with pop3_ or tags_ in any
-								// letter case, so POP3_host also matches. Their value is saved
-								// before the row is queued for deletion. Once the queue has run,
-								// the only copy is the one handed to SetSettingsProject.
-								tempValues.Add(name, value);
-								queries.Add($"DELETE FROM data WHERE name='{safeName}'");
-							}
-							else if (value.Length > 0 && !(name.StartsWith("fields", StringComparison.OrdinalIgnoreCase)))
-								queries.Add($"UPDATE data SET value='',view=1 WHERE name='{safeName}'");
 						}
                         // The preceding branch resets every other row that has a non-empty value,
                         // unless its name starts with fields, to an empty value with view 1; empty
@@ -689,22 +693,22 @@ namespace GetManySubmits
 				// From this point the method runs on every call, whether or not an upgrade
 				// happened. Each settings row becomes a ProjectSettings entry, and a NULL value is
 				// stored as an empty string.
-				SQLiteCommand selectCommandSettings = new()
+				using SQLiteCommand selectCommandSettings = new()
 				{
 					Connection = connectionProject,
 					CommandText = $"SELECT * FROM settings"
 				};
-				SQLiteDataReader whSettings = selectCommandSettings.ExecuteReader();
+				using SQLiteDataReader whSettings = selectCommandSettings.ExecuteReader();
 				while (whSettings.Read()) { ProjectSettings.Add((string)whSettings["name"], (whSettings.IsDBNull(whSettings.GetOrdinal("value"))) ? "" : (string)whSettings["value"]); }
 
 				// data is read a second time, now after any upgrade changes. Deleted names are
 				// gone and reset rows come back with empty values and view 1.
-				SQLiteCommand selectCommandData = new()
+				using SQLiteCommand selectCommandData = new()
 				{
 					Connection = connectionProject,
 					CommandText = $"SELECT * FROM data"
 				};
-				SQLiteDataReader whData = selectCommandData.ExecuteReader();
+				using SQLiteDataReader whData = selectCommandData.ExecuteReader();
 				while (whData.Read())
 				{
 					string name = (string)whData["name"];
