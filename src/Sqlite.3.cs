@@ -701,15 +701,16 @@ namespace GetManySubmits
                 cmd.Parameters.AddWithValue("@fields", fields);
 
                 connection.Open();
-                // Any exception from the update shows the duplicate-field message and is then
-                // swallowed, so callers never see a failure.
+                // A failed update shows an error and is then swallowed: the duplicate-field
+                // message when the (input, fields) pair is already taken, else the error's own
+                // text. Callers reload the list, which then shows the rows unchanged.
                 try
                 {
                     cmd.ExecuteNonQuery();
                 }
-                catch
+                catch (Exception ex)
                 {
-                    MessageBox.Show("Данные с таким полем уже есть в базе", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(ex is SQLiteException { ResultCode: SQLiteErrorCode.Constraint } ? "Данные с таким полем уже есть в базе" : "Не удалось изменить поле:\n" + ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 connection.Close();
             }
