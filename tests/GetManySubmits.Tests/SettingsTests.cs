@@ -1,8 +1,8 @@
 /*
- * Tests of setting.db: the program settings, the learned field names (iq) as the tabs learn them
- * and the IQ window lists and deletes them, the page filters as the filter windows save, switch
- * and delete them and the tabs read them, the success markers, and the search of the blacklist
- * window.
+ * Tests of setting.db: the program settings, the proxy login given to the proxy alone, the learned
+ * field names (iq) as the tabs learn them and the IQ window lists and deletes them, the page
+ * filters as the filter windows save, switch and delete them and the tabs read them, the success
+ * markers, and the search of the blacklist window.
  */
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -20,6 +20,18 @@ namespace GetManySubmits.Tests
             Assert.Equal(" https://ya.ru ", Sqlite.GlobalSettings["homepage"]);
 
             Assert.Equal("https://ya.ru", TestData.Sql(Sqlite.CurrentDirector + "\\setting.db", "SELECT pvalue FROM Mains WHERE pname='homepage'"));
+        }
+
+        [Fact]
+        public void ProxyLoginGoesOnlyToTheProxysOwnChallenge()
+        {
+            // The proxy setting is "host:port@login:password"; the tabs, the mailbox and the
+            // article preview answer a basic-auth challenge with that login only when the
+            // challenge is the proxy's.
+            Sqlite.GlobalSettings["proxy"] = "proxy.local:3128@login:password";
+            Assert.True(Sqlite.IsProxyChallenge("http://proxy.local:3128/"));
+            Assert.False(Sqlite.IsProxyChallenge("https://site.com/admin"));
+            Assert.False(Sqlite.IsProxyChallenge("http://proxy.local/"));
         }
 
         [Fact]
