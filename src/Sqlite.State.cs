@@ -141,7 +141,7 @@ namespace GetManySubmits
         /// <summary>
         /// Checkbox, radio and submit names in the form hash: CHKS name CHKE.
         /// </summary>
-        public static readonly Regex rgx2 = new(@"CHKS(.*?)CHKE", RegexOptions.Compiled);
+        public static readonly Regex rgxchk = new(@"CHKS(.*?)CHKE", RegexOptions.Compiled);
         public static readonly Regex Md5Regex = new(@"[0-9a-f]{32}", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         public static readonly Regex CaptchaRegex = new(@"capt?cha|turnstile|keystring", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         /// <summary>
