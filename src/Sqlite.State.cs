@@ -175,7 +175,7 @@ namespace GetManySubmits
         /// Pasted before every fill script: base64ToBytes turns base64 into UTF-8 text,
         /// bytesToBase64 the other way round (undefined gives "").
         /// </summary>
-        public static readonly string jsbase54func = "function base64ToBytes(b64){return new TextDecoder().decode(Uint8Array.from(atob(b64),function(c){return c.charCodeAt(0);}));}function bytesToBase64(s){return btoa(Array.from(new TextEncoder().encode(s===undefined||s===null?'':String(s)),function(b){return String.fromCharCode(b);}).join(''));}";
+        public static readonly string jsbase64func = "function base64ToBytes(b64){return new TextDecoder().decode(Uint8Array.from(atob(b64),function(c){return c.charCodeAt(0);}));}function bytesToBase64(s){return btoa(Array.from(new TextEncoder().encode(s===undefined||s===null?'':String(s)),function(b){return String.fromCharCode(b);}).join(''));}";
         /// <summary>
         /// Events that tell the page's scripts a field was filled, written after "el.".
         /// </summary>
