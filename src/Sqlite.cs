@@ -714,15 +714,15 @@ namespace GetManySubmits
 
             if (fresh || CountStatusUrls.Count == 0)
             {
-                int proxyid = -1;
+                int catid = -1;
 
                 // The cache is cleared before refilling, because Add would throw on keys that are
                 // already present.
                 CountStatusUrls.Clear();
-                CountStatusUrls.Add(0, GetDBAll("", proxyid, true, 0, false, "0", null).Count);
-                CountStatusUrls.Add(1, GetDBAll("", proxyid, true, 1, false, "0", null).Count);
-                CountStatusUrls.Add(2, GetDBAll("", proxyid, true, 2, false, "0", null).Count);
-                CountStatusUrls.Add(3, GetDBAll("", proxyid, true, 3, false, "0", null).Count);
+                CountStatusUrls.Add(0, GetDBAll("", catid, true, 0, false, "0", null).Count);
+                CountStatusUrls.Add(1, GetDBAll("", catid, true, 1, false, "0", null).Count);
+                CountStatusUrls.Add(2, GetDBAll("", catid, true, 2, false, "0", null).Count);
+                CountStatusUrls.Add(3, GetDBAll("", catid, true, 3, false, "0", null).Count);
                 // Key 999 holds the report row count, kept apart from the status keys 0 to 3.
                 CountStatusUrls.Add(999, GetProjectReport("").Count);
             }
