@@ -655,13 +655,13 @@ namespace GetManySubmits
 								// order they were queued: per-row statements in the order data
 								// returned the rows, then the titles and descriptions reset. An
 								// empty queue simply skips the loop.
-								foreach (string message in queries)
+								foreach (string query in queries)
 								{
 									// Each statement is written to the trace listeners before it
 									// runs. After a failure, the last traced line therefore shows
 									// the statement that raised it.
-									Trace.WriteLine($"Обновление проекта SQL: {message}");
-									commandProject.CommandText = message;
+									Trace.WriteLine($"Обновление проекта SQL: {query}");
+									commandProject.CommandText = query;
 									commandProject.ExecuteNonQuery();
 								}
 							}
@@ -715,9 +715,9 @@ namespace GetManySubmits
 					string value;
 					// Dlist supplies fixed labels for known names. When a row's name is a Dlist
 					// key, the Dlist text becomes the label and the stored value is ignored.
-					if (Dlist.TryGetValue(name, out string neweasy))
+					if (Dlist.TryGetValue(name, out string label))
 					{
-						value = neweasy;
+						value = label;
 					}
 					else
 					{
@@ -738,11 +738,11 @@ namespace GetManySubmits
 				// Every Dlist key must have a matching row in data, or the ProjectData indexer
 				// throws KeyNotFoundException. The value read here is the Dlist text already
 				// placed into ProjectData above.
-				foreach (var values in Dlist)
+				foreach (var entry in Dlist)
 				{
-					string value = ProjectData[values.Key].value;
-					int view = ProjectData[values.Key].view;
-					string name = values.Key;
+					string value = ProjectData[entry.Key].value;
+					int view = ProjectData[entry.Key].view;
+					string name = entry.Key;
 
 					// Dlisteasy receives every Dlist name whatever its view. Dlistzero gets only
 					// the names whose view is exactly 1; any other number keeps them out.
@@ -761,16 +761,16 @@ namespace GetManySubmits
 				// without regard to letter case, and appends it after all Dlist entries. A key
 				// that is both in Dlist and starts with fields would reach Dlisteasy.Add a second
 				// time and throw, so Dlist keys must not use that prefix.
-				foreach (var values in ProjectData)
+				foreach (var entry in ProjectData)
 				{
-					string name = values.Key;
+					string name = entry.Key;
 					if (name.StartsWith("fields", StringComparison.OrdinalIgnoreCase))
 					{
 						// These labels were settled when ProjectData was filled: the stored value
 						// or, when empty, the name itself. For example, FIELDS20 with no value
 						// appears as FIELDS20.
-						string value = ProjectData[values.Key].value;
-						int view = ProjectData[values.Key].view;
+						string value = ProjectData[entry.Key].value;
+						int view = ProjectData[entry.Key].view;
 
 						Dlisteasy.Add(name, value);
 						// As in the Dlist loop, visibility only decides membership in Dlistzero.
