@@ -674,7 +674,7 @@ namespace GetManySubmits
 								// stays unchanged and the whole upgrade runs again on the next
 								// load.
 								transaction.Rollback();
-								Trace.WriteLine($"Не возможно обновить проект по таблицам: " + ex.Message.ToString());
+								Trace.WriteLine($"Не возможно обновить проект по таблицам: " + ex.Message);
 								throw;
 							}
 							// Commit is reached only when every statement succeeded, because the

@@ -851,7 +851,7 @@ namespace GetManySubmits
                     // cash_data is read as a UTF-8 blob holding one tag per line. Tags are trimmed
                     // and lowercased, and the set removes duplicates across rows. Only the whole
                     // blob is trimmed, so single tags keep any inner spaces.
-                    tags.UnionWith([.. Encoding.UTF8.GetString((byte[])msqldr["cash_data"]).ToString().Trim().ToLower().Split("\r\n")]);
+                    tags.UnionWith([.. Encoding.UTF8.GetString((byte[])msqldr["cash_data"]).Trim().ToLower().Split("\r\n")]);
                 }
 
                 con.Close();
