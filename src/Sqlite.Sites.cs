@@ -198,19 +198,19 @@ namespace GetManySubmits
                 {
                     connection.Open();
 
-                    string rziesql;
+                    string sql;
                     if (GlobalSettings["queue"] == "host")
                     {
                         // id!=@idnow stops the row being edited from matching itself. Both
                         // statements receive all five parameters below, and each one uses only the
                         // names that appear in its text.
-                        rziesql = "SELECT id FROM dbtable WHERE (host=@uhost OR host=@ahost) AND id!=@idnow LIMIT 1";
+                        sql = "SELECT id FROM dbtable WHERE (host=@uhost OR host=@ahost) AND id!=@idnow LIMIT 1";
                     }
                     else
                     {
-                        rziesql = "SELECT id FROM dbtable WHERE (urlreg=@uurl OR urlreg=@aurl) AND id!=@idnow LIMIT 1";
+                        sql = "SELECT id FROM dbtable WHERE (urlreg=@uurl OR urlreg=@aurl) AND id!=@idnow LIMIT 1";
                     }
-                    SQLiteCommand cmd = new(rziesql, connection);
+                    SQLiteCommand cmd = new(sql, connection);
                     cmd.Parameters.AddWithValue("@uhost", tmpun);
                     cmd.Parameters.AddWithValue("@ahost", tmpasc);
                     cmd.Parameters.AddWithValue("@uurl", tmpurl);
@@ -385,7 +385,7 @@ namespace GetManySubmits
                 SQLiteDataReader reader = new SQLiteCommand { Connection = connection, CommandText = "SELECT xmldsc FROM dbtable WHERE xmldsc!='' AND xmldsc NOT LIKE '<?xml%' ORDER BY id DESC" }.ExecuteReader();
                 string xmldsc;
                 string path;
-                string[] array;
+                string[] lines;
                 string[] pair;
                 HashSet<string> last = new HashSet<string>();
                 while (reader.Read())
@@ -394,13 +394,13 @@ namespace GetManySubmits
                     if (xmldsc != "")
                     {
                         string[] separatingStrings = { "\r\n" };
-                        array = xmldsc.Split(separatingStrings, System.StringSplitOptions.None);
+                        lines = xmldsc.Split(separatingStrings, System.StringSplitOptions.None);
                         // A log of 50 or more lines is skipped whole.
-                        if (array.Length != 0 && array.Length < 50)
+                        if (lines.Length != 0 && lines.Length < 50)
                         {
                             // Reversing makes the last line of each log the first one processed.
-                            Array.Reverse(array);
-                            foreach (string item in array)
+                            Array.Reverse(lines);
+                            foreach (string item in lines)
                             {
                                 if (item != "" && item.StartsWith("http", StringComparison.OrdinalIgnoreCase) && item.EndsWith("}", StringComparison.OrdinalIgnoreCase))
                                 {
