@@ -162,7 +162,6 @@ namespace GetManySubmits
         static public int CheckUrl(string url, int idnow)
         {
             int idold = 0;
-            int r = 0;
 
             if (url.Length > 0 && idnow > 0)
             {
@@ -228,7 +227,7 @@ namespace GetManySubmits
                 if (idold != 0) { return 1; }
             }
 
-            return r;
+            return 0;
         }
 
         /// <summary>
