@@ -389,7 +389,7 @@ namespace GetManySubmits
                 HashSet<string> last = new HashSet<string>();
                 while (reader.Read())
                 {
-                    xmldsc = reader.IsDBNull(reader.GetOrdinal("xmldsc")) == true ? "" : Encoding.UTF8.GetString((byte[])reader["xmldsc"]); ;
+                    xmldsc = reader.IsDBNull(reader.GetOrdinal("xmldsc")) == true ? "" : Encoding.UTF8.GetString((byte[])reader["xmldsc"]);
                     if (xmldsc != "")
                     {
                         string[] separatingStrings = { "\r\n" };
