@@ -31,15 +31,15 @@ namespace GetManySubmits
 		{
 			// Returns without touching the database on an empty list or an empty table name.
 			if (list.Count == 0 || table.Length == 0) return;
-			List<string> list2 = new();
+			List<string> rows = new();
 			// Each text passes through DemoChink before its single quotes are doubled, so the
 			// stored text is DemoChink's output, not the raw item.
-			foreach (var item in list) list2.Add("NULL,'" + DemoChink(item).Replace("'", "''") + "',0");
+			foreach (var item in list) rows.Add("NULL,'" + DemoChink(item).Replace("'", "''") + "',0");
 
 			// Rows are joined with "),(" inside one VALUES(...), so for two items the statement
 			// becomes VALUES (NULL,'a',0),(NULL,'b',0).
 			string sql = "INSERT INTO " + table + " ('id','text','count') "
-			+ "VALUES (" + string.Join("),(", list2) + ")";
+			+ "VALUES (" + string.Join("),(", rows) + ")";
 
 			using SQLiteConnection m_dbConnection = new("Data Source=" + CurrentDirectorProject + "; pragma synchronous = off;pragma journal_mode = off;");
 			SQLiteCommand command = new(sql, m_dbConnection);
@@ -74,20 +74,20 @@ namespace GetManySubmits
 		//Вырезки для дочек
 		public static void InsertDropFile2(ObservableCollection<DBdropfiles2> list)
 		{
-			List<string> list2 = new();
+			List<string> rows = new();
 
 			foreach (var item in list)
 			{
 				// Skips empty paths, the "DEL" marker and files that no longer exist; only the
 				// file name is stored, with the content as Base64 text and a MIME type chosen by
 				// MimeTypesMap from the path.
-				if (item.path != "" && item.path != "DEL" && File.Exists(item.path)) list2.Add("'" + Path.GetFileName(item.path).Replace("'", "''") + "',0,'" + Convert.ToBase64String(File.ReadAllBytes(item.path)) + "','" + MimeTypesMap.GetMimeType(item.path) + "'");
+				if (item.path != "" && item.path != "DEL" && File.Exists(item.path)) rows.Add("'" + Path.GetFileName(item.path).Replace("'", "''") + "',0,'" + Convert.ToBase64String(File.ReadAllBytes(item.path)) + "','" + MimeTypesMap.GetMimeType(item.path) + "'");
 			}
 			// If no file qualified, no statement is built or run.
-			if (list2.Count != 0)
+			if (rows.Count != 0)
 			{
 				string sql = "INSERT INTO dropfiles2 ('filename','count','body','type') "
-				+ "VALUES (" + string.Join("),(", list2) + ")";
+				+ "VALUES (" + string.Join("),(", rows) + ")";
 
 				using SQLiteConnection m_dbConnection = new("Data Source=" + CurrentDirectorProject + "; pragma synchronous = off;pragma journal_mode = off;");
 				SQLiteCommand command = new(sql, m_dbConnection);
@@ -145,10 +145,10 @@ namespace GetManySubmits
 		{
 			string priemnik = "";
 			int id = 0;
-			string table2 = table;
+			string readtable = table;
 			// "url_short" is not a table: it reads the url table and later reduces the result to a
 			// bare host.
-			if (table == "url_short") table2 = "url";
+			if (table == "url_short") readtable = "url";
 			using (SQLiteConnection m_dbConnection = new("Data Source=" + CurrentDirectorProject + "; "))
 			{
 				m_dbConnection.Open();
@@ -156,7 +156,7 @@ namespace GetManySubmits
 				
 					// With LIMIT 1 the loop runs at most once; on an empty table the text stays
 					// empty and id stays 0.
-					SQLiteDataReader reader = new SQLiteCommand { Connection = m_dbConnection, CommandText = "SELECT * FROM " + table2 + " ORDER BY count ASC LIMIT 1" }.ExecuteReader();
+					SQLiteDataReader reader = new SQLiteCommand { Connection = m_dbConnection, CommandText = "SELECT * FROM " + readtable + " ORDER BY count ASC LIMIT 1" }.ExecuteReader();
 									
 					while (reader.Read())
 					{
@@ -166,7 +166,7 @@ namespace GetManySubmits
 				
 
 				// The row just read is marked as used; on an empty table this targets id 0.
-				SQLiteCommand command = new("UPDATE " + table2 + " SET count=count+1 WHERE id=@id", m_dbConnection);
+				SQLiteCommand command = new("UPDATE " + readtable + " SET count=count+1 WHERE id=@id", m_dbConnection);
 				command.Parameters.AddWithValue("@id", id);
 				command.ExecuteNonQuery();
 
@@ -400,14 +400,14 @@ namespace GetManySubmits
 		#region Статусы
 		public static void InsertHostStatus(List<string> list, int status)
 		{
-			List<string> list2 = [];
+			List<string> rows = [];
 			// Each entry holds host', status,'date and gets its outer quotes from the join below,
 			// so a row reads ('host', 2,'date'); every host gets the same status and timestamp.
-			foreach (var item in list) list2.Add(item?.Replace("'", "''") + "', " + status.ToString() + ",'" + DateTime.Now.ToString(@"yyyy\/MM\/dd HH:mm:ss"));
+			foreach (var item in list) rows.Add(item?.Replace("'", "''") + "', " + status.ToString() + ",'" + DateTime.Now.ToString(@"yyyy\/MM\/dd HH:mm:ss"));
 						
 			using (SQLiteConnection m_dbConnection = new("Data Source=" + CurrentDirectorProject + "; "))
 			{
-				SQLiteCommand command = new("INSERT INTO host (host,typehost,datereg) VALUES ('" + string.Join("'),('", list2) + "')", m_dbConnection);
+				SQLiteCommand command = new("INSERT INTO host (host,typehost,datereg) VALUES ('" + string.Join("'),('", rows) + "')", m_dbConnection);
 
 				m_dbConnection.Open();
 				// The status counter is raised by the list size before the INSERT runs.
@@ -457,12 +457,12 @@ namespace GetManySubmits
 					using var transaction = m_dbConnection.BeginTransaction();
 					try
 					{
-						foreach (string ids in helpok)
+						foreach (string entry in helpok)
 						{
 							string sql = "DELETE FROM helpok WHERE dsc=@helpok";
-							Trace.WriteLine("DELETE FROM helpok WHERE dsc='"+ids+ "'");
+							Trace.WriteLine("DELETE FROM helpok WHERE dsc='"+entry+ "'");
 							command.CommandText = sql;
-							command.Parameters.AddWithValue("@helpok", ids);
+							command.Parameters.AddWithValue("@helpok", entry);
 							command.ExecuteNonQuery();
 						}
 					}
@@ -487,33 +487,33 @@ namespace GetManySubmits
 		#region Все по host
 		public static void DelHost(List<string> list)
 		{
-			List<string> list2 = [];
+			List<string> variants = [];
 
-			string j;
-			foreach (string i in list)
+			string hostval;
+			foreach (string host in list)
 			{
 				// Each host is normalised with rgxwww, then expanded into the spellings that may
 				// be stored, so a single entry removes all of them.
-				j = rgxwww.Replace(i, "");
-				if (rgxhost.IsMatch(j))
+				hostval = rgxwww.Replace(host, "");
+				if (rgxhost.IsMatch(hostval))
 				{
 					try
 					{
-						list2.Add(idn.GetUnicode(j));
-						list2.Add(idn.GetAscii(j));
-						list2.Add("www." + idn.GetUnicode(j));
-						list2.Add("www." + idn.GetAscii(j));
+						variants.Add(idn.GetUnicode(hostval));
+						variants.Add(idn.GetAscii(hostval));
+						variants.Add("www." + idn.GetUnicode(hostval));
+						variants.Add("www." + idn.GetAscii(hostval));
 					}
 					catch
 					{
-						list2.Add(j);
-						list2.Add("www." + j);
+						variants.Add(hostval);
+						variants.Add("www." + hostval);
 					}
 				}
 				else
 				{
-					list2.Add(j);
-					list2.Add("www." + j);
+					variants.Add(hostval);
+					variants.Add("www." + hostval);
 				}
 			}
 
@@ -522,7 +522,7 @@ namespace GetManySubmits
 				m_dbConnection.Open();
 
 				// Single quotes in every variant are doubled before the IN list is built.
-				string sql = "DELETE FROM host WHERE host IN ('" + string.Join("','", list2.Select(h => h.Replace("'", "''"))) + "')";
+				string sql = "DELETE FROM host WHERE host IN ('" + string.Join("','", variants.Select(h => h.Replace("'", "''"))) + "')";
 				Trace.WriteLine(sql);
 				
 				SQLiteCommand command = new(sql, m_dbConnection);
@@ -582,10 +582,10 @@ namespace GetManySubmits
 				SQLiteDataReader reader = new SQLiteCommand { Connection = m_dbConnection, CommandText = "SELECT text FROM " + table }.ExecuteReader();
 				List<string> list = new();
 				while (reader.Read()) list.Add((string)reader["text"]);
-				int db = list.Count;
+				int total = list.Count;
 				list = list.Distinct().ToList();
-				int db2 = db - list.Count;
-				if (db2 != 0)
+				int removed = total - list.Count;
+				if (removed != 0)
 				{
 					// The table is emptied and the unique texts are inserted again through
 					// InsertTextData, so the rows get new ids and their counts start over at 0.
@@ -594,7 +594,7 @@ namespace GetManySubmits
 				}
 
 				m_dbConnection.Close();
-				return db2;
+				return removed;
 			}
 		}
 		#endregion
