@@ -38,7 +38,7 @@ namespace GetManySubmits
             // Picks which rows of the project host table form the queue by their typehost value;
             // status 4 clears this clause below, so every host row is read.
             string sqlRowHost = "WHERE typehost=" + status.ToString() + " ORDER BY id DESC";
-            string RawTags = "Нет данных";
+            string xmldscflag = "Нет данных";
             string QFilter = "";
 
             Dictionary<int, string> catlist = new();
@@ -187,7 +187,7 @@ namespace GetManySubmits
                 catlist = GetCategors(false, true, false);
                 smartlist = GetSmartAll(false);
 
-                int countcats = 0;
+                int catalogid = 0;
 
                 // Traces exactly the text assigned to CommandText below.
                 System.Diagnostics.Trace.WriteLine("GetDBAll >>> " + "SELECT * FROM dbtable WHERE 1=1 " + QFilter + sqlAdd + search_url + sqlCatId + queryLogic + sqlsortdesc);
@@ -199,22 +199,22 @@ namespace GetManySubmits
                 {
                     // xmldsc is reduced to a yes/no flag: NULL, empty, or text starting with an
                     // XML declaration shows as 'Нет', anything else as 'Да'.
-                    RawTags = r.IsDBNull(r.GetOrdinal("xmldsc")) ? "" : System.Text.Encoding.UTF8.GetString((byte[])r["xmldsc"]);
-                    if (RawTags.StartsWith("<?xml", StringComparison.OrdinalIgnoreCase) || RawTags == "")
+                    xmldscflag = r.IsDBNull(r.GetOrdinal("xmldsc")) ? "" : System.Text.Encoding.UTF8.GetString((byte[])r["xmldsc"]);
+                    if (xmldscflag.StartsWith("<?xml", StringComparison.OrdinalIgnoreCase) || xmldscflag == "")
                     {
-                        RawTags = "Нет";
+                        xmldscflag = "Нет";
                     }
                     else
                     {
-                        RawTags = "Да";
+                        xmldscflag = "Да";
                     }
                     
                     // SQLite returns integer columns as long, hence the double cast here and in
                     // the row mappings.
-                    countcats = (int)(long)r["idcatalog"];
-                    if (countcats == -1)
+                    catalogid = (int)(long)r["idcatalog"];
+                    if (catalogid == -1)
                     {
-                        countcats = 0;//защита если нет каталогов в списке каталогов а часть урлов код определил в несуществующий id
+                        catalogid = 0;//защита если нет каталогов в списке каталогов а часть урлов код определил в несуществующий id
                     }
                     // With catid -2 every urlreg is collected so that CheckBlackList can be called
                     // once after the read.
@@ -233,12 +233,12 @@ namespace GetManySubmits
                             urlreg = System.Text.Encoding.UTF8.GetString((byte[])r["urlreg"]),
                             title = r.IsDBNull(r.GetOrdinal("title")) ? "" : System.Text.Encoding.UTF8.GetString((byte[])r["title"]),
                             needsmart = smartlist[(int)(long)r["needsmart"]],
-                            idcatalog = catlist[countcats],
+                            idcatalog = catlist[catalogid],
                             form_pause = (int)(long)r["pimp"],
                             dateadd = (string)r["dateadd"],
                             host = System.Text.Encoding.UTF8.GetString((byte[])r["host"]),
                             needcapcha = (int)(long)r["needcapcha"],
-                            xmldsc = RawTags,
+                            xmldsc = xmldscflag,
                             login = r.IsDBNull(r.GetOrdinal("backinfo")) ? "" : System.Text.Encoding.UTF8.GetString((byte[])r["backinfo"]),//backinfo
                             password = r.IsDBNull(r.GetOrdinal("comments")) ? "" : System.Text.Encoding.UTF8.GetString((byte[])r["comments"]),//comments
                             email = r.IsDBNull(r.GetOrdinal("urlsubmit")) ? "" : System.Text.Encoding.UTF8.GetString((byte[])r["urlsubmit"])//urlsubmit                            
@@ -262,12 +262,12 @@ namespace GetManySubmits
                         urlreg = System.Text.Encoding.UTF8.GetString((byte[])r["urlreg"]),
                         title = r.IsDBNull(r.GetOrdinal("title")) ? "" : System.Text.Encoding.UTF8.GetString((byte[])r["title"]),
                         needsmart = smartlist[(int)(long)r["needsmart"]],
-                        idcatalog = catlist[countcats],
+                        idcatalog = catlist[catalogid],
                         form_pause = (int)(long)r["pimp"],
                         dateadd = (string)r["dateadd"],
                         host = System.Text.Encoding.UTF8.GetString((byte[])r["host"]),
                         needcapcha = (int)(long)r["needcapcha"],
-                        xmldsc = RawTags,
+                        xmldsc = xmldscflag,
                         login = r.IsDBNull(r.GetOrdinal("backinfo")) ? "" : System.Text.Encoding.UTF8.GetString((byte[])r["backinfo"]),//backinfo
                         password = r.IsDBNull(r.GetOrdinal("comments")) ? "" : System.Text.Encoding.UTF8.GetString((byte[])r["comments"]),//comments
                         email = r.IsDBNull(r.GetOrdinal("urlsubmit")) ? "" : System.Text.Encoding.UTF8.GetString((byte[])r["urlsubmit"])//urlsubmit                        
@@ -280,9 +280,9 @@ namespace GetManySubmits
                 // queue values with no matching row are skipped.
                 if (need_phost && status != 4)
                 {
-                    foreach (string rule in queuelist)
+                    foreach (string key in queuelist)
                     {
-                        if (DBqueuecoll.TryGetValue(rule, out DBData val))
+                        if (DBqueuecoll.TryGetValue(key, out DBData val))
                         {
                             DBcoll.Add(val);
                         }
@@ -293,10 +293,10 @@ namespace GetManySubmits
                     ObservableCollection<DBData> DBcollfix = new();
                     // CheckBlackList gets every collected urlreg and returns a list; any row whose
                     // urlreg is in it is dropped, and the kept rows stay in their original order.
-                    List<string> Check = CheckBlackList(blacklist);
+                    List<string> passed = CheckBlackList(blacklist);
                     foreach (DBData item in DBcoll)
                     {
-                        if (!Check.Contains(item.urlreg))
+                        if (!passed.Contains(item.urlreg))
                         {
                             DBcollfix.Add(item);                            
                         }
