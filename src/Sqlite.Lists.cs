@@ -647,9 +647,9 @@ namespace GetManySubmits
         /// <returns></returns>
         public static List<string> AsParSearch(List<string> list, string sb)
         {
-            List<string> GetList = new();
-            List<string> WrestList = null;
-            bool tf = false;
+            List<string> result = new();
+            List<string> matches = null;
+            bool exact = false;
             // An empty query returns the input list itself, not a copy.
             if (sb.Length == 0)
             {
@@ -672,26 +672,26 @@ namespace GetManySubmits
             foreach (Match m in rgxeqsearch.Matches(sb).Cast<Match>())
             {
                 sb = m.Groups[1].ToString();
-                tf = true;
+                exact = true;
             }
 
             // Exact mode keeps entries equal to the query and the other mode keeps entries
             // containing it, both ignoring case.
-            if (tf)
+            if (exact)
             {
                 // AsParallel without AsOrdered may return matches in a different order from the
                 // input list.
-                WrestList = list.AsParallel().Where(p => p.Equals(sb, StringComparison.CurrentCultureIgnoreCase)).ToList<string>();
+                matches = list.AsParallel().Where(p => p.Equals(sb, StringComparison.CurrentCultureIgnoreCase)).ToList<string>();
             }
             else
             {
-                WrestList = list.AsParallel().Where(p => p.Contains(sb, StringComparison.CurrentCultureIgnoreCase)).ToList<string>();
+                matches = list.AsParallel().Where(p => p.Contains(sb, StringComparison.CurrentCultureIgnoreCase)).ToList<string>();
             }
-            foreach (string rule in WrestList)
+            foreach (string match in matches)
             {
-                GetList.Add(rule);
+                result.Add(match);
             }
-            return GetList;
+            return result;
         }
 
         /// <summary>
@@ -752,13 +752,13 @@ namespace GetManySubmits
             // At most dropfiles_count attempts are made; each one takes a value from
             // GetOneDesc("dropfiles") and the first path that exists on disk is returned, e.g.
             // with a count of 3 and the first two missing, the third is returned.
-            int lp = 0;
+            int attempts = 0;
             while (true)
             {
 
                 // After all attempts fail, or at once when dropfiles_count is 0, an empty string
                 // is returned; the warning box is shown only when mouse is true.
-                if (lp == dropfiles_count)
+                if (attempts == dropfiles_count)
                 {
                     if (mouse)
                     {
@@ -767,7 +767,7 @@ namespace GetManySubmits
                     return "";
                 }
                 
-                    lp = lp + 1;
+                    attempts = attempts + 1;
                     strfilename = GetOneDesc("dropfiles");
                     if (File.Exists(strfilename))
                     {
