@@ -52,9 +52,9 @@ namespace GetManySubmits {
 		/// </summary>
 		private HashSet<string> good_row = new();
 		/// <summary>
-		/// Equals ulong.MaxValue. It bounds the generator's outer loop and the requested row count.
+		/// Bounds the generator's outer loop and the requested row count.
 		/// </summary>
-		private readonly ulong limit = 18446744073709551615;
+		private readonly ulong limit = ulong.MaxValue;
 		/// <summary>
 		/// Generator templates keyed by the Tag of the type_gen items. {a|b} picks one option, and
 		/// {a|b}**2** picks two distinct options joined by a space, or by the text in a third **…**
