@@ -572,12 +572,12 @@ namespace GetManySubmits
 
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                string[] array = e.Data.GetData(DataFormats.FileDrop) as string[];
-                if (array != null && array.Length != 0)
+                string[] files = e.Data.GetData(DataFormats.FileDrop) as string[];
+                if (files != null && files.Length != 0)
                 {
-                    foreach (string text in array)
+                    foreach (string file in files)
                     {
-                        this.ImportToTable(File.ReadAllLines(text).Distinct().ToList());
+                        this.ImportToTable(File.ReadAllLines(file).Distinct().ToList());
                     }
                 }
             }
