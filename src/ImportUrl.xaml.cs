@@ -806,8 +806,7 @@ namespace GetManySubmits
                 // The balance is checked before any search: a reply containing the error word or
                 // equal to "0" ends the run, as does a non-success status, and an exception ends
                 // it as cancelled.
-                var task8 = client.GetAsync(urxbalance);
-                using (var response = task8.GetAwaiter().GetResult())
+                using (var response = client.GetAsync(urxbalance).GetAwaiter().GetResult())
                 {
 
                     if (((BackgroundWorker)sender).CancellationPending == true)
@@ -819,8 +818,7 @@ namespace GetManySubmits
 
                     if (response != null && response.Content != null && response.IsSuccessStatusCode)
                     {
-                        var task7 = response.Content.ReadAsStringAsync();
-                        string answer = task7.GetAwaiter().GetResult();
+                        string answer = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
                         if (answer.Contains("ОШИБКА"))
                         {
                             ((BackgroundWorker)sender).ReportProgress(100, answer + " Операция отменена.");
@@ -899,8 +897,7 @@ namespace GetManySubmits
                                 ((BackgroundWorker)sender).ReportProgress(progress, "Повторное подключение к серверу №" + getresult);
                             }
 
-                            var task1 = client.GetAsync(sendquery);
-                            using (var response = task1.GetAwaiter().GetResult())
+                            using (var response = client.GetAsync(sendquery).GetAwaiter().GetResult())
                             {
 
                                 // Once a response arrives, a pending cancellation ends the whole
@@ -915,8 +912,7 @@ namespace GetManySubmits
                                 if (response != null && response.Content != null && response.IsSuccessStatusCode)
                                 {
                                     // Получаем XML
-                                    var task2 = response.Content.ReadAsStringAsync();
-                                    string XML = task2.GetAwaiter().GetResult();
+                                    string XML = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
 
 
                                     // Перебор на ошибки
