@@ -924,8 +924,8 @@ namespace GetManySubmits
                                     if (match.Success)
                                     {
                                         // На всякий пожарный обработка ошибки в строковую переменную
-                                        string ercode = match.Groups[1].Value.ToString();
-                                        string trmsg = match.Groups[2].Value.ToString();
+                                        string ercode = match.Groups[1].Value;
+                                        string trmsg = match.Groups[2].Value;
 
                                         if (ercode == "2")
                                         {
@@ -950,7 +950,7 @@ namespace GetManySubmits
                                         }
                                         else
                                         {
-                                            ((BackgroundWorker)sender).ReportProgress(100, "Ошибка сервер №" + match.Groups[1].Value.ToString() + ": " + match.Groups[2].Value.ToString() + ". Операция отменена.");
+                                            ((BackgroundWorker)sender).ReportProgress(100, "Ошибка сервер №" + match.Groups[1].Value + ": " + match.Groups[2].Value + ". Операция отменена.");
                                             e.Cancel = true;
                                             return;
                                         }
