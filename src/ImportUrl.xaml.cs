@@ -321,7 +321,6 @@ namespace GetManySubmits
 
             if (this.FilterIncludeCheck.IsChecked == true && this.FilterInclude.Text != "")
             {
-                List<string> sarr = strlist;
                 List<string> arr = this.FilterInclude.Text.Trim().Split(new string[]
                 {
                     "\r\n"
@@ -330,7 +329,7 @@ namespace GetManySubmits
                 {
                     // PLINQ scans the list for each term and ToList materialises the matches
                     // before they are added, so the HashSet is only touched on the calling thread.
-                    foreach (string t in sarr.AsParallel().Where(p => p.Contains(str.Trim(), StringComparison.OrdinalIgnoreCase)).ToList<string>())
+                    foreach (string t in strlist.AsParallel().Where(p => p.Contains(str.Trim(), StringComparison.OrdinalIgnoreCase)).ToList<string>())
                     {
                         gethash.Add(t);
                     }
@@ -343,14 +342,13 @@ namespace GetManySubmits
 
             if (this.FilterExcludeCheck.IsChecked == true && this.FilterExclude.Text != "")
             {
-                List<string> sarr = strlist;
                 List<string> arr = this.FilterExclude.Text.Trim().Split(new string[]
                 {
                     "\r\n"
                 }, StringSplitOptions.RemoveEmptyEntries).Distinct().ToList<string>();
                 foreach (string str in arr)
                 {
-                    foreach (string t in sarr.AsParallel().Where(p => !p.Contains(str.Trim(), StringComparison.OrdinalIgnoreCase)).ToList<string>())
+                    foreach (string t in strlist.AsParallel().Where(p => !p.Contains(str.Trim(), StringComparison.OrdinalIgnoreCase)).ToList<string>())
                     {
                         gethash.Add(t);
                     }
