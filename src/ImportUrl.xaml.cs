@@ -321,39 +321,39 @@ namespace GetManySubmits
 
             if (this.FilterIncludeCheck.IsChecked == true && this.FilterInclude.Text != "")
             {
-                List<string> arr = this.FilterInclude.Text.Trim().Split(new string[]
+                List<string> terms = this.FilterInclude.Text.Trim().Split(new string[]
                 {
                     "\r\n"
                 }, StringSplitOptions.RemoveEmptyEntries).Distinct().ToList<string>();
-                foreach (string str in arr)
+                foreach (string term in terms)
                 {
                     // PLINQ scans the list for each term and ToList materialises the matches
                     // before they are added, so the HashSet is only touched on the calling thread.
-                    foreach (string t in strlist.AsParallel().Where(p => p.Contains(str.Trim(), StringComparison.OrdinalIgnoreCase)).ToList<string>())
+                    foreach (string url in strlist.AsParallel().Where(p => p.Contains(term.Trim(), StringComparison.OrdinalIgnoreCase)).ToList<string>())
                     {
-                        gethash.Add(t);
+                        gethash.Add(url);
                     }
                 }
                 // The trimmed, de-duplicated terms are saved and written back, so the box shows
                 // exactly what was applied.
-                Sqlite.SetSetting("import_filter_include", string.Join("\r\n", arr));
+                Sqlite.SetSetting("import_filter_include", string.Join("\r\n", terms));
                 this.FilterInclude.Text = Sqlite.GlobalSettings["import_filter_include"];
             }
 
             if (this.FilterExcludeCheck.IsChecked == true && this.FilterExclude.Text != "")
             {
-                List<string> arr = this.FilterExclude.Text.Trim().Split(new string[]
+                List<string> terms = this.FilterExclude.Text.Trim().Split(new string[]
                 {
                     "\r\n"
                 }, StringSplitOptions.RemoveEmptyEntries).Distinct().ToList<string>();
-                foreach (string str in arr)
+                foreach (string term in terms)
                 {
-                    foreach (string t in strlist.AsParallel().Where(p => !p.Contains(str.Trim(), StringComparison.OrdinalIgnoreCase)).ToList<string>())
+                    foreach (string url in strlist.AsParallel().Where(p => !p.Contains(term.Trim(), StringComparison.OrdinalIgnoreCase)).ToList<string>())
                     {
-                        gethash.Add(t);
+                        gethash.Add(url);
                     }
                 }
-                Sqlite.SetSetting("import_filter_exclude", string.Join("\r\n", arr));
+                Sqlite.SetSetting("import_filter_exclude", string.Join("\r\n", terms));
                 this.FilterExclude.Text = Sqlite.GlobalSettings["import_filter_exclude"];
             }
 
