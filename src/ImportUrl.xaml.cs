@@ -433,17 +433,17 @@ namespace GetManySubmits
         /// </summary>
         public void UrlregToClipboard(bool tofile = false)
         {
-            List<string> s = new List<string>();
+            List<string> lines = new List<string>();
             foreach (object item in this.OutListUrls.SelectedItems)
             {
-                s.Add(item.ToString());
+                lines.Add(item.ToString());
             }
             if (!tofile)
             {
-                Clipboard.SetText(string.Join("\r\n", s));
+                Clipboard.SetText(string.Join("\r\n", lines));
                 return;
             }
-            Sqlite.WriteFile(s, "Список сайтов", false);
+            Sqlite.WriteFile(lines, "Список сайтов", false);
         }
 
         /// <summary>
@@ -452,17 +452,17 @@ namespace GetManySubmits
         /// </summary>
         public void ReportToClipboard(bool tofile = false)
         {
-            List<string> s = new List<string>();
+            List<string> lines = new List<string>();
             foreach (object item in this.XmlriverLogs.SelectedItems)
             {
-                s.Add(item.ToString());
+                lines.Add(item.ToString());
             }
             if (!tofile)
             {
-                Clipboard.SetText(string.Join("\r\n", s));
+                Clipboard.SetText(string.Join("\r\n", lines));
                 return;
             }
-            Sqlite.WriteFile(s, "Список сайтов", false);
+            Sqlite.WriteFile(lines, "Список сайтов", false);
         }
 
         /// <summary>
