@@ -541,10 +541,10 @@ namespace GetManySubmits
             List<string> resoult = new List<string>();
             // FindName looks the list up by x:Name, so callers pass one of the five site list
             // names exactly.
-            ListView? ListLastUrls = (ListView)this.FindName(GrindViewName);
-            if (ListLastUrls != null)
+            ListView? ListName = (ListView)this.FindName(GrindViewName);
+            if (ListName != null)
             {
-                foreach (DBData item in ListLastUrls.SelectedItems)
+                foreach (DBData item in ListName.SelectedItems)
                 {
                     if (Sqlite.GlobalSettings["queue"] == "host")
                     {
