@@ -43,19 +43,19 @@ namespace GetManySubmits
         }
         public void UrlregToClipboard(bool tofile = false)
         {
-            var logurl = new List<string>();
-            foreach (Sqlite.UrlLog loglogurl in ListAllDB.SelectedItems)
+            var lines = new List<string>();
+            foreach (Sqlite.UrlLog entry in ListAllDB.SelectedItems)
             {
                 // Example: Url a, Keyword b and SearchSystem c become "a\tb\tc". For the clipboard
                 // these lines are joined with CRLF.
-                logurl.Add(loglogurl.Url + "\t" + loglogurl.Keyword + "\t" + loglogurl.SearchSystem);
+                lines.Add(entry.Url + "\t" + entry.Keyword + "\t" + entry.SearchSystem);
             }
             if (tofile)
             {
-                Sqlite.WriteFile(logurl, "Расширенный отчёт сбора URL", true);
+                Sqlite.WriteFile(lines, "Расширенный отчёт сбора URL", true);
                 return;
             }
-            Clipboard.SetText(string.Join("\r\n", logurl));
+            Clipboard.SetText(string.Join("\r\n", lines));
         }
         private void ListAllDB_KeyDown(object sender, KeyEventArgs e)
         {
