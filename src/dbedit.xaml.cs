@@ -56,16 +56,16 @@ namespace GetManySubmits
             // Restores the sort arrow from the saved settings: the up arrow by default, or the
             // down arrow when dbsortdesc is "1". It goes only on the column whose binding path
             // equals the saved dbsort key.
-            DataTemplate desc = Resources["HeaderTemplateArrowUp"] as DataTemplate;
+            DataTemplate arrow = Resources["HeaderTemplateArrowUp"] as DataTemplate;
             if (Sqlite.GlobalSettings["dbsortdesc"] == "1")
             {
-                desc = Resources["HeaderTemplateArrowDown"] as DataTemplate;
+                arrow = Resources["HeaderTemplateArrowDown"] as DataTemplate;
             }
             foreach (var column in (ListAllDB.View as GridView).Columns)
             {
                 if ((column.DisplayMemberBinding as Binding).Path.Path == Sqlite.GlobalSettings["dbsort"])
                 {
-                    column.HeaderTemplate = desc;
+                    column.HeaderTemplate = arrow;
                     // Leaves the constructor as soon as the arrow is placed, so nothing may be
                     // added after this loop.
                     return;
@@ -182,27 +182,27 @@ namespace GetManySubmits
         {
             if (((ListBox)ListAllDB).SelectedItems.Count > 0)
             {
-                MessageBoxResult result1 = MessageBox.Show("После удаления добавить в чёрный список?", "Выбрано: " + ((ListBox)ListAllDB).SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning, MessageBoxResult.Cancel);
+                MessageBoxResult result = MessageBox.Show("После удаления добавить в чёрный список?", "Выбрано: " + ((ListBox)ListAllDB).SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning, MessageBoxResult.Cancel);
 
 
-                List<string> ur = new List<string> { };
-                List<int> ur1 = new List<int> { };
+                List<string> hosts = new List<string> { };
+                List<int> ids = new List<int> { };
                 foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
                 {
-                    ur.Add(item.host);
-                    ur1.Add(item.id);
+                    hosts.Add(item.host);
+                    ids.Add(item.id);
                 }
-                if (result1 == MessageBoxResult.Yes)
+                if (result == MessageBoxResult.Yes)
                 {
-                    Sqlite.DelUrl(ur1, ur);
+                    Sqlite.DelUrl(ids, hosts);
                     SearchSys(true);
                     needreload = true;
                 }
                 else
-                if (result1 == MessageBoxResult.No)
+                if (result == MessageBoxResult.No)
                 {
-                    ur.Clear();
-                    Sqlite.DelUrl(ur1, ur);
+                    hosts.Clear();
+                    Sqlite.DelUrl(ids, hosts);
                     SearchSys(true);
                     needreload = true;
                 }
@@ -229,12 +229,12 @@ namespace GetManySubmits
             {
 
                 KeyValuePair<int, string> selectedKeyValue = (KeyValuePair<int, string>)CategoryListCMenu.SelectedItem;
-                List<int> ur = new List<int> { };
+                List<int> ids = new List<int> { };
                 foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
                 {
-                    ur.Add(item.id);
+                    ids.Add(item.id);
                 }
-                Sqlite.UpdateIdCatalog(ur, selectedKeyValue.Key);
+                Sqlite.UpdateIdCatalog(ids, selectedKeyValue.Key);
                 // The requery clears the site selection before the combo is reset. The
                 // SelectionChanged fired by that reset then finds no selected sites and only
                 // updates the status bar.
@@ -258,13 +258,13 @@ namespace GetManySubmits
         public void UrlregToClipboard()
         {
 
-            List<string> ur = new List<string> { };
+            List<string> urls = new List<string> { };
             foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
             {
-                ur.Add(item.urlreg);
+                urls.Add(item.urlreg);
             }
 
-            Clipboard.SetText(String.Join("\r\n", ur));
+            Clipboard.SetText(String.Join("\r\n", urls));
         }
 
         private void ListAllDB_KeyDown(object sender, KeyEventArgs e)
@@ -297,8 +297,8 @@ namespace GetManySubmits
             {
 
                 dbediturl dbediturl = new dbediturl(((Sqlite.DBData)((ListBox)ListAllDB).SelectedItems[0]).id);
-                bool? resutl = dbediturl.ShowDialog();
-                if (resutl == true)
+                bool? result = dbediturl.ShowDialog();
+                if (result == true)
                 {
                     SearchSys(true);
                     Refreshe_Table_Tags(true);
@@ -323,8 +323,8 @@ namespace GetManySubmits
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             dbeditcat dbeditcat = new dbeditcat();
-            bool? resutl = dbeditcat.ShowDialog();
-            if (resutl == true)
+            bool? result = dbeditcat.ShowDialog();
+            if (result == true)
             {
                 CategoryList.SelectedIndex = 0;
                 Sqlite.GetUrls();
@@ -349,12 +349,12 @@ namespace GetManySubmits
         /// </summary>
         private void MenuItem_Click_2(object sender, RoutedEventArgs e)
         {
-            List<string> ur = new List<string> { };
-            List<string> urh = new List<string> { };
+            List<string> urls = new List<string> { };
+            List<string> hosts = new List<string> { };
             foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
             {
-                ur.Add(item.urlreg);
-                urh.Add(item.host);
+                urls.Add(item.urlreg);
+                hosts.Add(item.host);
 
             }
             MessageBoxResult result = MessageBox.Show("Сохранять только домены?", "Выбрано: " + ((ListBox)ListAllDB).SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning, MessageBoxResult.Cancel);
@@ -362,10 +362,10 @@ namespace GetManySubmits
             switch (result)
             {
                 case MessageBoxResult.Yes:
-                    Sqlite.WriteFile(urh, "Список сайтов");
+                    Sqlite.WriteFile(hosts, "Список сайтов");
                     break;
                 case MessageBoxResult.No:
-                    Sqlite.WriteFile(ur, "Список сайтов");
+                    Sqlite.WriteFile(urls, "Список сайтов");
                     break;
 
             }
@@ -400,10 +400,10 @@ namespace GetManySubmits
         /// </summary>
         private void MenuItem_Click_3(object sender, RoutedEventArgs e)
         {
-            List<int> ur = new List<int> { };
+            List<int> ids = new List<int> { };
             foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
             {
-                ur.Add(item.id);
+                ids.Add(item.id);
             }
 
             MessageBoxResult result = MessageBox.Show("В выбранных сайтах будут удалены данные о сохраненных формах для автоматической регистрации. Вы уверены?"
@@ -412,7 +412,7 @@ namespace GetManySubmits
             {
                 return;
             }
-            Sqlite.ClearSmart(ur);
+            Sqlite.ClearSmart(ids);
             needreload = true;
             // Called without clearing the cache, so only the filter and the status bar are
             // refreshed from the rows already loaded.
@@ -483,11 +483,11 @@ namespace GetManySubmits
         /// </summary>
         private void TagEdit()
         {
-            int c = ListAllTags.SelectedItems.Count;
-            if (c > 0)
+            int count = ListAllTags.SelectedItems.Count;
+            if (count > 0)
             {
-                string title = "Объединение: " + c.ToString() + " шт.";
-                if (c == 1)
+                string title = "Объединение: " + count.ToString() + " шт.";
+                if (count == 1)
                 {
                     title = "Переименование";
                 }
@@ -571,12 +571,12 @@ namespace GetManySubmits
             {
 
                 KeyValuePair<int, string> selectedKeyValue = (KeyValuePair<int, string>)RegModeListCMenu.SelectedItem;
-                List<int> ur = new List<int> { };
+                List<int> ids = new List<int> { };
                 foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
                 {
-                    ur.Add(item.id);
+                    ids.Add(item.id);
                 }
-                Sqlite.UpdateIdSmart(ur, selectedKeyValue.Key);
+                Sqlite.UpdateIdSmart(ids, selectedKeyValue.Key);
                 // As with categories, the requery empties the selection, so the SelectionChanged
                 // fired by the reset below does not apply the first mode.
                 SearchSys(true);
