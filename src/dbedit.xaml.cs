@@ -164,7 +164,7 @@ namespace GetManySubmits
 
 
             // Items.Count counts the filtered rows, not the whole query result.
-            StatuBar2.Text = Sqlite.UpdateStatusBar(((ItemsControl)ListAllDB).Items.Count.ToString(), ((ListBox)ListAllDB).SelectedItems.Count.ToString());
+            StatuBar2.Text = Sqlite.UpdateStatusBar(ListAllDB.Items.Count.ToString(), ListAllDB.SelectedItems.Count.ToString());
         }
         private void CategoryList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -180,14 +180,14 @@ namespace GetManySubmits
         /// </summary>
         public void DelSelectedItems()
         {
-            if (((ListBox)ListAllDB).SelectedItems.Count > 0)
+            if (ListAllDB.SelectedItems.Count > 0)
             {
-                MessageBoxResult result = MessageBox.Show("После удаления добавить в чёрный список?", "Выбрано: " + ((ListBox)ListAllDB).SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning, MessageBoxResult.Cancel);
+                MessageBoxResult result = MessageBox.Show("После удаления добавить в чёрный список?", "Выбрано: " + ListAllDB.SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning, MessageBoxResult.Cancel);
 
 
                 List<string> hosts = new List<string> { };
                 List<int> ids = new List<int> { };
-                foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
+                foreach (Sqlite.DBData item in ListAllDB.SelectedItems)
                 {
                     hosts.Add(item.host);
                     ids.Add(item.id);
@@ -209,7 +209,7 @@ namespace GetManySubmits
 
             }
             // Runs even when nothing was selected, so the status bar is always refreshed.
-            StatuBar2.Text = Sqlite.UpdateStatusBar(((ItemsControl)ListAllDB).Items.Count.ToString(), ((ListBox)ListAllDB).SelectedItems.Count.ToString());
+            StatuBar2.Text = Sqlite.UpdateStatusBar(ListAllDB.Items.Count.ToString(), ListAllDB.SelectedItems.Count.ToString());
         }
         private void MenuItem_Click_1(object sender, RoutedEventArgs e)
         {
@@ -225,12 +225,12 @@ namespace GetManySubmits
         private void CategoryListCMenu_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
 
-            if (((ListBox)ListAllDB).SelectedItems.Count > 0)
+            if (ListAllDB.SelectedItems.Count > 0)
             {
 
                 KeyValuePair<int, string> selectedKeyValue = (KeyValuePair<int, string>)CategoryListCMenu.SelectedItem;
                 List<int> ids = new List<int> { };
-                foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
+                foreach (Sqlite.DBData item in ListAllDB.SelectedItems)
                 {
                     ids.Add(item.id);
                 }
@@ -243,7 +243,7 @@ namespace GetManySubmits
                 LVMenu.IsOpen = false;
                needreload = true;
             }
-            StatuBar2.Text = Sqlite.UpdateStatusBar(((ItemsControl)ListAllDB).Items.Count.ToString(), ((ListBox)ListAllDB).SelectedItems.Count.ToString());
+            StatuBar2.Text = Sqlite.UpdateStatusBar(ListAllDB.Items.Count.ToString(), ListAllDB.SelectedItems.Count.ToString());
 
         }
 
@@ -259,7 +259,7 @@ namespace GetManySubmits
         {
 
             List<string> urls = new List<string> { };
-            foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
+            foreach (Sqlite.DBData item in ListAllDB.SelectedItems)
             {
                 urls.Add(item.urlreg);
             }
@@ -293,10 +293,10 @@ namespace GetManySubmits
         /// </summary>
         private void EditUrl()
         {
-            if (((ListBox)ListAllDB).SelectedItems.Count > 0)
+            if (ListAllDB.SelectedItems.Count > 0)
             {
 
-                dbediturl dbediturl = new dbediturl(((Sqlite.DBData)((ListBox)ListAllDB).SelectedItems[0]).id);
+                dbediturl dbediturl = new dbediturl(((Sqlite.DBData)ListAllDB.SelectedItems[0]).id);
                 bool? result = dbediturl.ShowDialog();
                 if (result == true)
                 {
@@ -310,7 +310,7 @@ namespace GetManySubmits
 
         private void ListAllDB_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            StatuBar2.Text = Sqlite.UpdateStatusBar(((ItemsControl)ListAllDB).Items.Count.ToString(), ((ListBox)ListAllDB).SelectedItems.Count.ToString());
+            StatuBar2.Text = Sqlite.UpdateStatusBar(ListAllDB.Items.Count.ToString(), ListAllDB.SelectedItems.Count.ToString());
         }
 
        
@@ -351,13 +351,13 @@ namespace GetManySubmits
         {
             List<string> urls = new List<string> { };
             List<string> hosts = new List<string> { };
-            foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
+            foreach (Sqlite.DBData item in ListAllDB.SelectedItems)
             {
                 urls.Add(item.urlreg);
                 hosts.Add(item.host);
 
             }
-            MessageBoxResult result = MessageBox.Show("Сохранять только домены?", "Выбрано: " + ((ListBox)ListAllDB).SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning, MessageBoxResult.Cancel);
+            MessageBoxResult result = MessageBox.Show("Сохранять только домены?", "Выбрано: " + ListAllDB.SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning, MessageBoxResult.Cancel);
 
             switch (result)
             {
@@ -401,13 +401,13 @@ namespace GetManySubmits
         private void MenuItem_Click_3(object sender, RoutedEventArgs e)
         {
             List<int> ids = new List<int> { };
-            foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
+            foreach (Sqlite.DBData item in ListAllDB.SelectedItems)
             {
                 ids.Add(item.id);
             }
 
             MessageBoxResult result = MessageBox.Show("В выбранных сайтах будут удалены данные о сохраненных формах для автоматической регистрации. Вы уверены?"
-                , "Выбрано: " + ((ListBox)ListAllDB).SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No);
+                , "Выбрано: " + ListAllDB.SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No);
             if (result != MessageBoxResult.Yes)
             {
                 return;
@@ -439,7 +439,7 @@ namespace GetManySubmits
             // Case-insensitive substring match on the tag text; the filter is re-attached on every
             // call because a rebind creates a new view.
             CollectionViewSource.GetDefaultView(ListAllTags.ItemsSource).Filter = delegate (object s) { return ((string)s).Contains(SearchBoxTags.Text, StringComparison.CurrentCultureIgnoreCase); };
-            StatuBar.Text = Sqlite.UpdateStatusBar(((ItemsControl)ListAllTags).Items.Count.ToString(), ((ListBox)ListAllTags).SelectedItems.Count.ToString());
+            StatuBar.Text = Sqlite.UpdateStatusBar(ListAllTags.Items.Count.ToString(), ListAllTags.SelectedItems.Count.ToString());
 
         }
 
@@ -459,7 +459,7 @@ namespace GetManySubmits
 
         private void ListAllTags_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            StatuBar.Text = Sqlite.UpdateStatusBar(((ItemsControl)ListAllTags).Items.Count.ToString(), ((ListBox)ListAllTags).SelectedItems.Count.ToString());
+            StatuBar.Text = Sqlite.UpdateStatusBar(ListAllTags.Items.Count.ToString(), ListAllTags.SelectedItems.Count.ToString());
             // The ListAllTagsMenuRename item, shown as the merge entry, appears only when two or
             // more tags are selected. Both menu entries call the same handler.
             ListAllTagsMenuRename.Visibility = Visibility.Collapsed;
@@ -567,12 +567,12 @@ namespace GetManySubmits
         /// </summary>
         private void RegModeListCMenu_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (((ListBox)ListAllDB).SelectedItems.Count > 0)
+            if (ListAllDB.SelectedItems.Count > 0)
             {
 
                 KeyValuePair<int, string> selectedKeyValue = (KeyValuePair<int, string>)RegModeListCMenu.SelectedItem;
                 List<int> ids = new List<int> { };
-                foreach (Sqlite.DBData item in ((ListBox)ListAllDB).SelectedItems)
+                foreach (Sqlite.DBData item in ListAllDB.SelectedItems)
                 {
                     ids.Add(item.id);
                 }
@@ -584,7 +584,7 @@ namespace GetManySubmits
                 LVMenu.IsOpen = false;
                 needreload = true;
             }
-            StatuBar2.Text = Sqlite.UpdateStatusBar(((ItemsControl)ListAllDB).Items.Count.ToString(), ((ListBox)ListAllDB).SelectedItems.Count.ToString());
+            StatuBar2.Text = Sqlite.UpdateStatusBar(ListAllDB.Items.Count.ToString(), ListAllDB.SelectedItems.Count.ToString());
 
         }
 
