@@ -50,7 +50,7 @@ namespace GetManySubmits {
 
 			// Items reflects the filtered view, so the first number is the count shown, not the
 			// count loaded.
-			StatuBar.Text = Sqlite.UpdateStatusBar(((CollectionView)ListAllDB.Items).Count.ToString(), ListAllDB.SelectedItems.Count.ToString());
+			StatuBar.Text = Sqlite.UpdateStatusBar(ListAllDB.Items.Count.ToString(), ListAllDB.SelectedItems.Count.ToString());
 		}
 
 		public void DelSelectedItems() {
@@ -155,7 +155,7 @@ namespace GetManySubmits {
 		}
 
 		private void ListAllDB_SelectionChanged(object sender, SelectionChangedEventArgs e) {
-			StatuBar.Text = Sqlite.UpdateStatusBar(((CollectionView)ListAllDB.Items).Count.ToString(), ListAllDB.SelectedItems.Count.ToString());
+			StatuBar.Text = Sqlite.UpdateStatusBar(ListAllDB.Items.Count.ToString(), ListAllDB.SelectedItems.Count.ToString());
 		}
 
 		private void MenuItem_Click(object sender, RoutedEventArgs e) {
