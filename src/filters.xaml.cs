@@ -60,10 +60,10 @@ namespace GetManySubmits {
 				// refusal simply discards them.
 				MessageBoxResult delQ = MessageBox.Show("Удалить выбранные фильтры?", "Выбрано: " + ListAllDB.SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No);
 				//Массив для передачи ID для удаления
-				List<int> useridsdel = new List<int>();
+				List<int> ids = new List<int>();
 
-				foreach (Sqlite.DBfilters userslist in ListAllDB.SelectedItems) {
-					useridsdel.Add(userslist.id);
+				foreach (Sqlite.DBfilters filter in ListAllDB.SelectedItems) {
+					ids.Add(filter.id);
 				}
 
 				//пойдем или нет?
@@ -71,7 +71,7 @@ namespace GetManySubmits {
 					return;
 				}
 
-				Sqlite.DelFilter(useridsdel);
+				Sqlite.DelFilter(ids);
 				SearchSys(true);
 			}
 		}
@@ -83,20 +83,20 @@ namespace GetManySubmits {
 		public void UpdateSelectedItems(int status) {
 			//Count selection items
 			if (ListAllDB.SelectedItems.Count > 0) {
-				MessageBoxResult delQ = MessageBox.Show("Изменить статус выбранных фильтров?", "Выбрано: " + ListAllDB.SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No);
+				MessageBoxResult statusQ = MessageBox.Show("Изменить статус выбранных фильтров?", "Выбрано: " + ListAllDB.SelectedItems.Count.ToString() + " шт.", MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No);
 				//Массив для передачи ID для изменения статуса
-				List<int> useridsdel = new List<int>();
+				List<int> ids = new List<int>();
 
-				foreach (Sqlite.DBfilters userslist in ListAllDB.SelectedItems) {
-					useridsdel.Add(userslist.id);
+				foreach (Sqlite.DBfilters filter in ListAllDB.SelectedItems) {
+					ids.Add(filter.id);
 				}
 
 				//пойдем или нет?
-				if (delQ != MessageBoxResult.Yes) {
+				if (statusQ != MessageBoxResult.Yes) {
 					return;
 				}
 
-				Sqlite.UpdateStatusFilter(useridsdel, status);
+				Sqlite.UpdateStatusFilter(ids, status);
 				SearchSys(true);
 			}
 		}
@@ -124,8 +124,8 @@ namespace GetManySubmits {
 			//Count selection items
 			if (ListAllDB.SelectedItems.Count > 0) {
 				//достаем только первый попавшийся ID
-				foreach (Sqlite.DBfilters userlinst in ListAllDB.SelectedItems) {
-					editid = userlinst.id;
+				foreach (Sqlite.DBfilters filter in ListAllDB.SelectedItems) {
+					editid = filter.id;
 					break;
 				}
 
