@@ -85,9 +85,9 @@ namespace GetManySubmits
 
         public bool FilterResult(object obj)
         {
-            if (obj is List<string> text)
+            if (obj is List<string> lines)
             {
-                    if (text.AsParallel().Any(t => t.Contains(SearchBox.Text, StringComparison.CurrentCultureIgnoreCase)))
+                    if (lines.AsParallel().Any(t => t.Contains(SearchBox.Text, StringComparison.CurrentCultureIgnoreCase)))
                     return true;
             }
             return false;
@@ -108,12 +108,12 @@ namespace GetManySubmits
                 {
                     // The selected items are collected into a set first, which drops any
                     // duplicates before they are handed to DelUrlBlack.
-                    var hashset1 = new HashSet<string>();
+                    var domains = new HashSet<string>();
                     foreach (var item in ListAllDB.SelectedItems)
                     {
-                        hashset1.Add(item.ToString());
+                        domains.Add(item.ToString());
                     }
-                    Sqlite.DelUrlBlack(hashset1);
+                    Sqlite.DelUrlBlack(domains);
                     // The list is reread from the database so the removed domains disappear, with
                     // the current search text still applied.
                     SearchSys(true);
