@@ -39,59 +39,59 @@ namespace GetManySubmits
         {
             // The hidden Xweb control must be bound to this environment before its CoreWebView2
             // exists; until that finishes, ClearAutofillData does nothing.
-            var webview2 = await Microsoft.Web.WebView2.Core.CoreWebView2Environment.CreateAsync(userDataFolder: Sqlite.PathWeb(), options: Sqlite.OptionsWeb());
-            await Xweb.EnsureCoreWebView2Async(webview2);
+            var environment = await Microsoft.Web.WebView2.Core.CoreWebView2Environment.CreateAsync(userDataFolder: Sqlite.PathWeb(), options: Sqlite.OptionsWeb());
+            await Xweb.EnsureCoreWebView2Async(environment);
         }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            // Each ticked box ORs its flag into dataKinds and adds one to x, so x counts the
-            // chosen kinds and x == 0 means nothing was picked.
+            // Each ticked box ORs its flag into dataKinds and adds one to kindCount, so kindCount
+            // counts the chosen kinds and kindCount == 0 means nothing was picked.
             CoreWebView2BrowsingDataKinds dataKinds = 0;
-            int x = 0;
+            int kindCount = 0;
 
             if(box_BrowsingHistory.IsChecked == true)
             {
                 dataKinds |= CoreWebView2BrowsingDataKinds.BrowsingHistory;
-                x++;
+                kindCount++;
             }
             if (box_DownloadHistory.IsChecked == true)
             {
                 dataKinds |= CoreWebView2BrowsingDataKinds.DownloadHistory;
-                x++;
+                kindCount++;
             }
             if (box_Cookies.IsChecked == true)
             {
                 dataKinds |= CoreWebView2BrowsingDataKinds.Cookies;
-                x++;
+                kindCount++;
             }
             if (box_DiskCache.IsChecked == true)
             {
                 dataKinds |= CoreWebView2BrowsingDataKinds.DiskCache;
-                x++;
+                kindCount++;
             }
             if (box_PasswordAutosave.IsChecked == true)
             {
                 dataKinds |= CoreWebView2BrowsingDataKinds.PasswordAutosave;
-                x++;
+                kindCount++;
             }
             if (box_GeneralAutofill.IsChecked == true)
             {
                 dataKinds |= CoreWebView2BrowsingDataKinds.GeneralAutofill;
-                x++;
+                kindCount++;
             }
             if (box_Settings.IsChecked == true)
             {
                 dataKinds |= CoreWebView2BrowsingDataKinds.Settings;
-                x++;
+                kindCount++;
             }
             if (box_AllDomStorage.IsChecked == true)
             {
                 dataKinds |= CoreWebView2BrowsingDataKinds.AllDomStorage;
-                x++;
+                kindCount++;
             }
 
-            if(x > 0)
+            if(kindCount > 0)
             {
                 // Before the hidden Xweb has its CoreWebView2 nothing could be cleared, so the
                 // user is told to retry and the window stays open.
