@@ -504,8 +504,8 @@ namespace GetManySubmits
                     }
                     if (count == 1)
                     {
-                        var del = tags_list.FindIndex(s => s == ListUrlTags.SelectedItems[0].ToString());
-                        tags_list[del] = response_str;
+                        var index = tags_list.FindIndex(s => s == ListUrlTags.SelectedItems[0].ToString());
+                        tags_list[index] = response_str;
                     }
                     else
                     {
