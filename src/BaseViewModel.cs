@@ -47,9 +47,9 @@ namespace GetManySubmits
             get { return _Favicon; }
             set
             {
-                // The casts to object make this a reference comparison, so a new frame instance
-                // raises a change even if it shows the same image.
-                if ((object)value != (object)_Favicon)
+                // BitmapFrame has no == of its own, so this is a reference comparison: a new frame
+                // instance raises a change even if it shows the same image.
+                if (value != _Favicon)
                 {
                     _Favicon = value;
                     NotifyPropertyChanged("Favicon");

@@ -365,12 +365,12 @@ namespace GetManySubmits
         {
             var v = new PathSegmentCollection(4);
             var cp = (ContentPresenter)value;
-            var height = (cp.ActualHeight > (double)10) ? (double)1.4 * cp.ActualHeight : (double)10;
-            var width = (cp.ActualWidth > (double)10) ? (double)1.25 * cp.ActualWidth : (double)10;
+            var height = (cp.ActualHeight > 10) ? 1.4 * cp.ActualHeight : 10;
+            var width = (cp.ActualWidth > 10) ? 1.25 * cp.ActualWidth : 10;
             v.Add(new LineSegment(new Point(1, 0.7 * height), true));
             v.Add(new BezierSegment(new Point(1, 0.9 * height), new Point(0.1 * height, height), new Point(0.3 * height, height), true));
             v.Add(new LineSegment(new Point(width, height), true));
-            v.Add(new BezierSegment(new Point(width + 0.6 * height, height), new Point(width + (double)height, (double)0), new Point((width + height * 1.3), (double)0), true));
+            v.Add(new BezierSegment(new Point(width + 0.6 * height, height), new Point(width + height, 0), new Point((width + height * 1.3), 0), true));
             return v;
         }
 
