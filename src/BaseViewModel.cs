@@ -111,7 +111,7 @@ namespace GetManySubmits
             }
         }
 
-        public event PropertyChangedEventHandler? PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// CallerMemberName would fill the name if the argument were omitted, but the setters here

@@ -18,7 +18,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Win32;
 using Microsoft.Web.WebView2.Core;
-using System;
 using System.IO;
 using System.Diagnostics;
 using System.Linq;
